@@ -1,0 +1,36 @@
+using NodeCanvas.Framework;
+using ParadoxNotion.Design;
+using UnityEngine;
+
+namespace NodeCanvas.Tasks.Actions
+{
+    [Name("OnClickNextAction")]
+    [Category("Custom")]
+    public class OnClickNextTask : ActionTask
+    {
+        private bool IsClicked;
+
+        protected override void OnExecute()
+        {
+            base.OnExecute();
+            // Reset on every execution so a click from an earlier run doesn't carry over.
+            IsClicked = false;
+        }
+
+        protected override void OnUpdate()
+        {
+            base.OnUpdate();
+            // GetMouseButton reads the held state, so a held button ends each new run on its first
+            // update. Space needs a fresh press.
+            if (Input.GetMouseButton(0) || Input.GetKeyDown(KeyCode.Space))
+            {
+                IsClicked = true;
+            }
+
+            if (IsClicked)
+            {
+                EndAction(true);
+            }
+        }
+    }
+}
