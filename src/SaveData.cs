@@ -6,7 +6,6 @@ using NodeCanvas.DialogueTrees;
 using NodeCanvas.Framework;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using tool = LoveStoryProject.tool;
 using LoveStoryProject;
 using System;
 using NodeCanvas.Tasks.Actions;
