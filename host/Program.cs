@@ -30,7 +30,7 @@ public static class Program
             if (line == "quit") break;
             try
             {
-                if (Execute(line)) Player.Run(0.1f);
+                Command(line);
             }
             catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
             {
@@ -39,6 +39,12 @@ public static class Program
         }
         Console.WriteLine((Player.HasQuit ? "[host] the game quit" : "[host] end of input") + ", errors logged: " + Player.ErrorCount);
         return 0;
+    }
+
+    /// <summary>Plays one command line as a player would, then runs 0.1 s so an input takes effect.</summary>
+    public static void Command(string line)
+    {
+        if (Execute(line)) Player.Run(0.1f);
     }
 
     /// <summary>Feeds one command to the player; true when frames should run so it takes effect.</summary>
@@ -114,7 +120,7 @@ public static class Program
     }
 
     /// <summary>Player.Find, plus "NAME#N" segments for the N-th of several children with the same name.</summary>
-    static GameObject Resolve(string path)
+    public static GameObject Resolve(string path)
     {
         var go = path.Contains("#") ? null : Player.Find(path);
         if (go == null && path.Contains("#"))

@@ -1,0 +1,41 @@
+// Shared start for the tests: each test boots the game as the host joins it, on a fresh save folder.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+    protected readonly string Data = Path.Combine(Path.GetTempPath(), "vn-tests", Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        GameHost.Boot(Data);
+        Player.Run(0.5f);
+    }
+
+    /// <summary>Plays command lines as the host reads them from stdin (click PATH, key Space, wait 1 ...).</summary>
+    protected static void Play(params string[] lines)
+    {
+        foreach (var line in lines) Program.Command(line);
+    }
+
+    protected static GameObject Find(string path) => Program.Resolve(path) ?? throw new Xunit.Sdk.XunitException("no object at " + path);
+
+    protected static T Find<T>(string path) where T : Component => Find(path).GetComponent<T>();
+
+    /// <summary>Boots the game again on the same folder, as a restart would.</summary>
+    protected void Restart()
+    {
+        GameHost.Boot(Data);
+        Player.Run(0.5f);
+    }
+
+    public virtual void Dispose()
+    {
+        Player.Reset(Data);
+        try { Directory.Delete(Data, true); } catch (IOException) { }
+    }
+}
