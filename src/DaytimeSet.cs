@@ -24,12 +24,11 @@ public class DaytimeSet : MonoBehaviour
     }
 
     /// <summary>
-    /// Re-enables every child sprite, including ones inactive now, as GetComponentsInChildren only
-    /// sees children reachable through active objects.
+    /// Re-enables every child sprite, including ones inactive now.
     /// </summary>
     public void ResetDay()
     {
-        SpriteRenderer[] renderers = GetComponentsInChildren<SpriteRenderer>();
+        SpriteRenderer[] renderers = GetComponentsInChildren<SpriteRenderer>(true);
         foreach (var sr in renderers)
         {
             sr.gameObject.SetActive(true);

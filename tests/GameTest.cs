@@ -1,5 +1,6 @@
 // Shared start for the tests: each test boots the game as the host joins it, on a fresh save folder.
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -12,6 +13,8 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
+        // The game picks its first language from the system's; the tests read the English texts.
+        CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("en-US");
         GameHost.Boot(Data);
         Player.Run(0.5f);
     }
