@@ -13,6 +13,8 @@ namespace UnityEngine
         internal sealed class StateDef
         {
             public string name;
+            /// <summary>StringToHash of name and of "Base Layer." + name, worked out once.</summary>
+            public int shortHash, fullHash;
             public float length;
             public string[] triggers, endEvents;
             public string next;
@@ -26,7 +28,11 @@ namespace UnityEngine
         /// Animator's GameObject when normalizedTime reaches 1, then next (if any) is entered.</summary>
         public RuntimeAnimatorController State(string name, float length, string[] triggers = null, string[] endEvents = null, string next = null)
         {
-            states.Add(new StateDef { name = name, length = length, triggers = triggers ?? new string[0], endEvents = endEvents ?? new string[0], next = next });
+            states.Add(new StateDef
+            {
+                name = name, shortHash = Animator.StringToHash(name), fullHash = Animator.StringToHash("Base Layer." + name),
+                length = length, triggers = triggers ?? new string[0], endEvents = endEvents ?? new string[0], next = next,
+            });
             return this;
         }
 
@@ -40,7 +46,7 @@ namespace UnityEngine
         internal StateDef Find(int hash)
         {
             foreach (var s in states)
-                if (Animator.StringToHash(s.name) == hash || Animator.StringToHash("Base Layer." + s.name) == hash) return s;
+                if (s.shortHash == hash || s.fullHash == hash) return s;
             return null;
         }
     }
@@ -157,8 +163,8 @@ namespace UnityEngine
                 name = s.name,
                 normalizedTime = Normalized(s),
                 length = s.length,
-                fullPathHash = StringToHash("Base Layer." + s.name),
-                shortNameHash = StringToHash(s.name),
+                fullPathHash = s.fullHash,
+                shortNameHash = s.shortHash,
             };
         }
 

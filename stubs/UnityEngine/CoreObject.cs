@@ -120,10 +120,7 @@ namespace UnityEngine
                 return p != null ? p._go.activeInHierarchy : _scene != null && !_scene.prefab && _scene.loaded;
             }
         }
-        internal SceneData RootScene
-        {
-            get { var t = _transform; while (t._parent != null) t = t._parent; return t._go._scene; }
-        }
+        internal SceneData RootScene => _transform.root._go._scene;
         public Scene scene => new Scene(RootScene);
 
         public void SetActive(bool value)

@@ -77,7 +77,7 @@ namespace UnityEngine
 
         public static void RegisterAsset(string resourcesPath, Object asset)
         {
-            var path = resourcesPath.Replace('\\', '/').Trim('/');
+            var path = Resources.Norm(resourcesPath);
             if (string.IsNullOrEmpty(asset.name)) asset.name = path.Substring(path.LastIndexOf('/') + 1);
             assets[path] = asset;
         }
@@ -163,9 +163,10 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> SceneObjects(bool includeInactive)
         {
+            // Descend already hides the subtrees of inactive children, so only the root needs the full check.
             foreach (var root in AllRoots())
-                foreach (var g in GameObject.Descend(root, includeInactive))
-                    if (includeInactive || g.activeInHierarchy) yield return g;
+                if (includeInactive || root.activeInHierarchy)
+                    foreach (var g in GameObject.Descend(root, includeInactive)) yield return g;
         }
 
         internal static void Track(Object o) => live.Add(o);

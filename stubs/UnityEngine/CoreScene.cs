@@ -19,7 +19,8 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static string Norm(string path) => (path ?? "").Replace('\\', '/').Trim('/');
+        /// <summary>The key form of a Resources path, for both RegisterAsset and Load.</summary>
+        internal static string Norm(string path) => (path ?? "").Replace('\\', '/').Trim('/');
 
         static T As<T>(Object a) where T : Object
         {

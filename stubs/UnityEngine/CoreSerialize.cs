@@ -39,7 +39,7 @@ namespace UnityEngine
                     for (int i = 0; i < src.Length; i++) arr.SetValue(Convert(src[i], type.GetElementType()), i);
                     return arr;
                 }
-                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                if (Serial.IsList(type))
                 {
                     var list = (IList)Activator.CreateInstance(type);
                     foreach (var x in items) list.Add(Convert(x, type.GetGenericArguments()[0]));
@@ -81,7 +81,7 @@ namespace UnityEngine
             && !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t)
             && !(t.Namespace ?? "").StartsWith("System") && t.GetConstructor(Flags & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null;
 
-        static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+        internal static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 
         /// <summary>Null serialized fields get "", empty arrays/lists and new [Serializable] instances (recursively).</summary>
         internal static void ApplyDefaults(object obj, int depth = 0)

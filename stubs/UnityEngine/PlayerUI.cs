@@ -28,11 +28,16 @@ namespace UnityEngine
         }
 
         /// <summary>An enabled CanvasGroup on the object or above it has blocksRaycasts off.</summary>
-        internal static bool RaycastBlocked(GameObject go)
+        internal static bool RaycastBlocked(GameObject go) => AnyGroup(go, g => !g.blocksRaycasts);
+
+        /// <summary>An enabled CanvasGroup on the object or above it has interactable off.</summary>
+        internal static bool InteractionBlocked(GameObject go) => AnyGroup(go, g => !g.interactable);
+
+        static bool AnyGroup(GameObject go, Func<CanvasGroup, bool> test)
         {
             for (var t = go.transform; t != null; t = t.parent)
                 foreach (var g in t.GetComponents<CanvasGroup>())
-                    if (g.enabled && !g.blocksRaycasts) return true;
+                    if (g.enabled && test(g)) return true;
             return false;
         }
     }
@@ -149,11 +154,9 @@ namespace UnityEngine
             else if (UIState.RaycastBlocked(go)) why = "a CanvasGroup blocks raycasts";
             else if (needInteractable)
             {
-                for (var t = go.transform; t != null && why == null; t = t.parent)
-                    foreach (var g in t.GetComponents<CanvasGroup>())
-                        if (g.enabled && !g.interactable) why = "a CanvasGroup is not interactable";
                 var sel = go.GetComponentInParent<Selectable>();
-                if (why == null && sel != null && (!sel.interactable || !sel.enabled)) why = sel.name + " is not interactable";
+                if (UIState.InteractionBlocked(go)) why = "a CanvasGroup is not interactable";
+                else if (sel != null && (!sel.interactable || !sel.enabled)) why = sel.name + " is not interactable";
             }
             if (why != null) { Debug.Log("[UI] " + what + " on " + PathOf(go) + " ignored: " + why); return false; }
             UIState.pointed = go;

@@ -17,13 +17,11 @@ namespace UnityEngine
         public int width => w;
         public int height => h;
 
-        internal static Color Black => new Color(0f, 0f, 0f, 1f);
-
         internal Color[] Pixels
         {
             get
             {
-                if (px == null) { px = new Color[w * h]; for (int i = 0; i < px.Length; i++) px[i] = Black; }
+                if (px == null) { px = new Color[w * h]; for (int i = 0; i < px.Length; i++) px[i] = Color.black; }
                 return px;
             }
             set => px = value;
@@ -32,7 +30,7 @@ namespace UnityEngine
         /// <summary>Bilinear sample at texture coordinates u, v (0..1), wrapping (repeat) or clamping at the edges.</summary>
         internal Color Sample(float u, float v, bool repeat)
         {
-            if (w <= 0 || h <= 0) return Black;
+            if (w <= 0 || h <= 0) return Color.black;
             float x = u * w - 0.5f, y = v * h - 0.5f;
             int x0 = (int)Math.Floor(x), y0 = (int)Math.Floor(y);
             float fx = x - x0, fy = y - y0;
@@ -43,12 +41,8 @@ namespace UnityEngine
                 j = repeat ? ((j % h) + h) % h : Math.Clamp(j, 0, h - 1);
                 return p[j * w + i];
             }
-            return Mix(Mix(At(x0, y0), At(x0 + 1, y0), fx), Mix(At(x0, y0 + 1), At(x0 + 1, y0 + 1), fx), fy);
-        }
-
-        static Color Mix(Color a, Color b, float t)
-        {
-            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+            // fx, fy are in 0..1, so Lerp's clamp leaves them as they are.
+            return Color.Lerp(Color.Lerp(At(x0, y0), At(x0 + 1, y0), fx), Color.Lerp(At(x0, y0 + 1), At(x0 + 1, y0 + 1), fx), fy);
         }
     }
 
@@ -94,7 +88,7 @@ namespace UnityEngine
                     int dx = destX + i, dy = destY + j, sx = rx + i, sy = ry + j;
                     if (dx < 0 || dy < 0 || dx >= w || dy >= h) continue;
                     bool inside = sx >= 0 && sy >= 0 && sx < sw && sy < sh;
-                    dst[dy * w + dx] = Fit(src != null && inside ? src[sy * sw + sx] : Black);
+                    dst[dy * w + dx] = Fit(src != null && inside ? src[sy * sw + sx] : Color.black);
                 }
         }
 
@@ -157,11 +151,10 @@ namespace UnityEngine
             return t;
         }
 
-        public static uint Compute(byte[] data, int offset = 0, int count = -1)
+        public static uint Compute(byte[] data)
         {
-            if (count < 0) count = data.Length - offset;
             uint c = 0xFFFFFFFFu;
-            for (int i = offset; i < offset + count; i++) c = table[(c ^ data[i]) & 0xFF] ^ (c >> 8);
+            foreach (var b in data) c = table[(c ^ b) & 0xFF] ^ (c >> 8);
             return c ^ 0xFFFFFFFFu;
         }
     }

@@ -57,16 +57,7 @@ namespace UnityEngine.UI
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
 
         /// <summary>Interactable, enabled, and no enabled CanvasGroup above says interactable = false.</summary>
-        public virtual bool IsInteractable()
-        {
-            if (!m_Interactable || !enabled) return false;
-            for (var t = transform; t != null; t = t.parent)
-            {
-                foreach (var g in t.GetComponents<CanvasGroup>())
-                    if (g.enabled && !g.interactable) return false;
-            }
-            return true;
-        }
+        public virtual bool IsInteractable() => m_Interactable && enabled && !UIState.InteractionBlocked(gameObject);
     }
 
     public class Button : Selectable, IPointerClickHandler

@@ -33,13 +33,12 @@ namespace UnityEngine.Video
 
         bool preparing, prepared, playing, playWhenPrepared;
         double position;
-        AudioSource target;
 
         public bool isPrepared => prepared;
         public bool isPlaying => playing;
 
         public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
-        public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { target = source; }
+        public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
 
         public void Prepare() { if (!prepared) preparing = true; }
 
