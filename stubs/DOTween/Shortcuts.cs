@@ -12,11 +12,6 @@ namespace DG.Tweening
             return DOTween.Add(new Tweener(target, duration, setup));
         }
 
-        static Vector3 Lerp(Vector3 a, Vector3 b, float k)
-        {
-            return new Vector3(a.x + (b.x - a.x) * k, a.y + (b.y - a.y) * k, a.z + (b.z - a.z) * k);
-        }
-
         /// <summary>Fades color.a only; the RGB in place at each frame is kept.</summary>
         public static Tweener DOFade(this Image target, float endValue, float duration)
         {
@@ -26,7 +21,7 @@ namespace DG.Tweening
                 return k =>
                 {
                     Color c = target.color;
-                    c.a = s + (endValue - s) * k;
+                    c.a = Mathf.LerpUnclamped(s, endValue, k);
                     target.color = c;
                 };
             });
@@ -37,7 +32,7 @@ namespace DG.Tweening
             return Make(target, duration, () =>
             {
                 float s = target.alpha;
-                return k => target.alpha = s + (endValue - s) * k;
+                return k => target.alpha = Mathf.LerpUnclamped(s, endValue, k);
             });
         }
 
@@ -46,7 +41,7 @@ namespace DG.Tweening
             return Make(target, duration, () =>
             {
                 float s = target.volume;
-                return k => target.volume = s + (endValue - s) * k;
+                return k => target.volume = Mathf.LerpUnclamped(s, endValue, k);
             });
         }
 
@@ -55,7 +50,7 @@ namespace DG.Tweening
             return Make(target, duration, () =>
             {
                 Vector3 s = target.localScale, e = new Vector3(endValue, endValue, endValue);
-                return k => target.localScale = Lerp(s, e, k);
+                return k => target.localScale = Vector3.LerpUnclamped(s, e, k);
             });
         }
 
@@ -64,7 +59,7 @@ namespace DG.Tweening
             return Make(target, duration, () =>
             {
                 Vector3 s = target.position;
-                return k => target.position = Lerp(s, endValue, k);
+                return k => target.position = Vector3.LerpUnclamped(s, endValue, k);
             });
         }
 

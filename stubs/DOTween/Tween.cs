@@ -54,7 +54,6 @@ namespace DG.Tweening
 
         internal void Advance(float dt)
         {
-            if (TargetGone) { finished = true; return; }
             elapsed += dt;
             if (elapsed >= duration - 1e-4f) elapsed = duration; // tolerate float drift of summed frames
             Goto(elapsed);
@@ -182,8 +181,7 @@ namespace DG.Tweening
             return Add(new Tweener(null, duration, () =>
             {
                 Color s = getter();
-                return k => setter(new Color(s.r + (endValue.r - s.r) * k, s.g + (endValue.g - s.g) * k,
-                    s.b + (endValue.b - s.b) * k, s.a + (endValue.a - s.a) * k));
+                return k => setter(Color.Lerp(s, endValue, k)); // k is eased progress, already within 0..1
             }));
         }
 

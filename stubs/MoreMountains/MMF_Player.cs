@@ -5,17 +5,11 @@ namespace MoreMountains.Feedbacks
 {
     public class MMF_Player : MonoBehaviour
     {
-        bool initialized;
-
-        /// <summary>Readies the player; safe to call again before every play.</summary>
-        public void Initialization()
-        {
-            initialized = true;
-        }
+        /// <summary>Readies the player; nothing to ready here, so safe to call any time.</summary>
+        public void Initialization() { }
 
         public void PlayFeedbacks()
         {
-            if (!initialized) Initialization();
             Debug.Log("MMF_Player " + name + ": PlayFeedbacks");
         }
     }

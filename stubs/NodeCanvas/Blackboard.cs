@@ -72,7 +72,6 @@ namespace NodeCanvas.Framework
         /// <summary>Adds a variable of that type (an existing one of the same name is replaced unless its type already fits).</summary>
         public Variable AddVariable(string varName, Type type)
         {
-            if (_variables == null) _variables = new List<Variable>();
             var old = GetVariable(varName);
             if (old != null && old.varType == type) return old;
             var v = (Variable)Activator.CreateInstance(typeof(Variable<>).MakeGenericType(type));
@@ -140,6 +139,15 @@ namespace NodeCanvas.Framework
                 if (g != null && g.gameObject.name == name) return g;
             return null;
         }
+
+        /// <summary>The board of a variable path: "Board/var" names the GlobalBlackboard Board, a plain "var" is on local. Null when missing or destroyed.</summary>
+        internal static IBlackboard Locate(string path, IBlackboard local, out string varName)
+        {
+            var slash = path.IndexOf('/');
+            varName = slash > 0 ? path.Substring(slash + 1) : path;
+            var board = slash > 0 ? Find(path.Substring(0, slash)) : local;
+            return board is UnityEngine.Object o && o == null ? null : board;
+        }
     }
 
     /// <summary>A task/node parameter: a literal value, or (when name is set) a variable on the bound blackboard.</summary>
@@ -157,15 +165,8 @@ namespace NodeCanvas.Framework
         protected Variable Resolve(bool create)
         {
             if (string.IsNullOrEmpty(_name)) return null;
-            var board = _bb;
-            var varName = _name;
-            var slash = _name.IndexOf('/');
-            if (slash > 0)
-            {
-                board = GlobalBlackboard.Find(_name.Substring(0, slash));
-                varName = _name.Substring(slash + 1);
-            }
-            if (board == null || (board is UnityEngine.Object o && o == null)) return null;
+            var board = GlobalBlackboard.Locate(_name, _bb, out var varName);
+            if (board == null) return null;
             var v = board.GetVariable(varName, varType);
             if (v == null && create) v = board.AddVariable(varName, varType);
             return v;

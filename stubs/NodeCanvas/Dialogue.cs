@@ -79,10 +79,7 @@ namespace NodeCanvas.DialogueTrees
         {
             var actor = dialogue?.ActorByName(key);
             if (actor != null) return actor.name;
-            Variable v;
-            var slash = key.IndexOf('/');
-            if (slash > 0) v = GlobalBlackboard.Find(key.Substring(0, slash))?.GetVariable(key.Substring(slash + 1));
-            else v = bb is UnityEngine.Object o && o == null ? null : bb?.GetVariable(key);
+            var v = GlobalBlackboard.Locate(key, bb, out var varName)?.GetVariable(varName);
             return v == null ? null : v.value?.ToString() ?? string.Empty;
         }
     }

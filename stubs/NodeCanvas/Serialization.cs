@@ -39,7 +39,7 @@ namespace NodeCanvas.Framework
 
         static bool Storable(Type t)
         {
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType) return true;
+            if (t.IsValueType || t == typeof(string)) return true;
             if (typeof(UnityEngine.Object).IsAssignableFrom(t)) return true;
             if (t.IsArray) return t.GetArrayRank() == 1 && Storable(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Storable(t.GetGenericArguments()[0]);
@@ -95,7 +95,7 @@ namespace NodeCanvas.Framework
                     if (v == null && !ft.IsAbstract) { v = Activator.CreateInstance(ft); f.SetValue(obj, v); }
                     if (v != null) ((BBParameter)v).bb = bb;
                 }
-                else if (v is IList list && !(v is string))
+                else if (v is IList list)
                 {
                     foreach (var item in list)
                         if (item != null && IsPlainClass(item.GetType())) Bind(item, agent, bb, depth + 1);
