@@ -19,7 +19,6 @@ public static class Program
         }
         Console.WriteLine("[host] save data in " + data);
         GameHost.Boot(data);
-        Player.Run(0.5f);
 
         string line;
         while (!Player.HasQuit && (line = Console.ReadLine()) != null)
@@ -122,8 +121,9 @@ public static class Program
     /// <summary>Player.Find, plus "NAME#N" segments for the N-th of several children with the same name.</summary>
     public static GameObject Resolve(string path)
     {
-        var go = path.Contains("#") ? null : Player.Find(path);
-        if (go == null && path.Contains("#"))
+        GameObject go;
+        if (!path.Contains("#")) go = Player.Find(path);
+        else
         {
             var segments = path.Split('/');
             go = Player.Find(segments[0]);

@@ -16,7 +16,6 @@ public abstract class GameTest : IDisposable
         // The game picks its first language from the system's; the tests read the English texts.
         CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("en-US");
         GameHost.Boot(Data);
-        Player.Run(0.5f);
     }
 
     /// <summary>Plays command lines as the host reads them from stdin (click PATH, key Space, wait 1 ...).</summary>
@@ -29,11 +28,15 @@ public abstract class GameTest : IDisposable
 
     protected static T Find<T>(string path) where T : Component => Find(path).GetComponent<T>();
 
+    /// <summary>The message window's speaker name and the first row of the current line.</summary>
+    protected static string Speaker => Find<TMPro.TextMeshProUGUI>("Canvas/Dialogue/Window/Name").text;
+
+    protected static string Line => Find<TMPro.TextMeshProUGUI>("Canvas/Dialogue/Window/Text/SpeechLine(Clone)").text;
+
     /// <summary>Boots the game again on the same folder, as a restart would.</summary>
     protected void Restart()
     {
         GameHost.Boot(Data);
-        Player.Run(0.5f);
     }
 
     public virtual void Dispose()

@@ -157,7 +157,6 @@ public class RuleTests : GameTest
             {
                 CultureInfo.CurrentUICulture = new CultureInfo(system);
                 GameHost.Boot(Path.Combine(Data, system));
-                Player.Run(0.5f);
                 Assert.Equal(expected, LanguageLoader.SelectedLanguage);
                 Assert.Equal(text, LanguageLoader.GetText("ui_delete_savedata"));
                 Assert.Equal(expected, SystemSaveDataController.Instance.SaveData.langCode);

@@ -12,8 +12,6 @@ using Xunit;
 
 public class StoryJobTests : GameTest
 {
-    static string Speaker => Find<TextMeshProUGUI>("Canvas/Dialogue/Window/Name").text;
-    static string Line => Find<TextMeshProUGUI>("Canvas/Dialogue/Window/Text/SpeechLine(Clone)").text;
     static GameAudioController Audio => GameAudioController.Instance;
     static Blackboard Chapter => Find<Blackboard>("DialogueChapter");
 

@@ -22,10 +22,6 @@ public class SystemJobTests : GameTest
         "mouse 0", "wait 3", "click Canvas/Dialogue/Options/ChoiceButton(Clone)#0", "wait 3",
     };
 
-    static string Line() => Find<TMPro.TextMeshProUGUI>("Canvas/Dialogue/Window/Text/SpeechLine(Clone)").text;
-
-    static string Speaker() => Find<TMPro.TextMeshProUGUI>("Canvas/Dialogue/Window/Name").text;
-
     static void SaveToSlot0FromMenu()
         => Play("key Escape", "wait 1", "click Canvas/Menu/Panel/Save", "wait 1", "click " + Slots + "Slot0/NoData/Empty", "wait 0.5",
             "click Canvas/SaveLoad/Back", "wait 1", "key Escape", "wait 1");
@@ -91,7 +87,7 @@ public class SystemJobTests : GameTest
 
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Assert.Equal(1, Find<Blackboard>("DialogueChapter").GetVariableValue<int>("affection"));
-        Assert.Equal(("Yuki", "Great!"), (Speaker(), Line()));
+        Assert.Equal(("Yuki", "Great!"), (Speaker, Line));
         var music = GameAudioController.Instance.TheAudio;
         Assert.True(music.isPlaying);
         Assert.Equal("bgm_morning", music.clip.name);
@@ -99,7 +95,7 @@ public class SystemJobTests : GameTest
         Assert.Equal(new Color(1f, 0.6f, 0.8f, 1f), Find<DialogueActor>("SaveParent/Heroine").dialogueColor);
         Assert.Equal("Great!", UIManager.Instance.LastBacklog()?.Text);
         Play("mouse 0", "wait 3");                                  // the story goes on from the saved node
-        Assert.Equal("The wind stops. All is quiet.", Line());
+        Assert.Equal("The wind stops. All is quiet.", Line);
         Assert.Equal(0, Player.ErrorCount);
     }
     [Fact]
@@ -150,9 +146,9 @@ public class SystemJobTests : GameTest
 
         Play("click Canvas/Title/StartButton", "wait 3");
         Assert.Equal("第一章　晴れの日", Find<TMPro.TextMeshProUGUI>("SaveParent/ChapterTitle/Text").text);
-        Assert.Equal(("ユキ", "おはよう！今日もいい天気だね。"), (Speaker(), Line()));
+        Assert.Equal(("ユキ", "おはよう！今日もいい天気だね。"), (Speaker, Line));
         Play("mouse 0", "wait 3");
-        Assert.Equal(("クラスメイト", "おーい、待ってよ！"), (Speaker(), Line()));
+        Assert.Equal(("クラスメイト", "おーい、待ってよ！"), (Speaker, Line));
         Play("mouse 0", "wait 0.2");
         Assert.True(Waving("Wave_ri"));
 
@@ -162,7 +158,7 @@ public class SystemJobTests : GameTest
         Assert.Equal("Roboto SDF", Find<TMPro.TextMeshProUGUI>("Canvas/Menu/Panel/Save/Text").font.name);
         Assert.Equal("Yuki", Find<DialogueActor>("SaveParent/Heroine").name);
         Play("mouse 1", "wait 0.5", "mouse 0", "wait 3");
-        Assert.Equal(("Kobayashi", "Let's walk to school together."), (Speaker(), Line()));
+        Assert.Equal(("Kobayashi", "Let's walk to school together."), (Speaker, Line));
 
         Restart();                                                  // English is kept; its wave trigger is Wave_ying
         Play("click Canvas/Title/StartButton", "wait 3", "mouse 0", "wait 3", "mouse 0", "wait 0.2");
@@ -214,7 +210,7 @@ public class SystemJobTests : GameTest
         Assert.True(cg1.activeSelf);
         Assert.InRange(Black(), 0.7f, 1f);                       // still nearly black
         Play("wait 1.5");
-        Assert.Null(Program.Resolve("BlackCanvas(Clone)"));
+        Assert.Null(Player.Find("BlackCanvas(Clone)"));
         Play(X + "Cg2", "wait 1");                                  // the next CG replaces the current one
         Assert.Equal((false, true), (cg1.activeSelf, cg2.activeSelf));
         Play("wait 1.5", X + "CgEnd", "wait 0.5");
@@ -246,12 +242,12 @@ public class SystemJobTests : GameTest
     {
         static bool Playing()
         {
-            var video = Find("VideoPlayer").GetComponent<VideoPlayer>();
+            var video = Find<VideoPlayer>("VideoPlayer");
             return video != null && video.isPlaying;
         }
         Play(ToBranchA);
         Play("mouse 0", "wait 3", "mouse 0", "wait 3", "mouse 0", "wait 3");
-        Assert.Equal("I will always remember this moment.", Line());
+        Assert.Equal("I will always remember this moment.", Line);
         SaveToSlot0FromMenu();
 
         Play("mouse 0", "wait 0.5");
@@ -263,18 +259,18 @@ public class SystemJobTests : GameTest
         Assert.False(Playing());
         Assert.Contains("op_movie", SystemSaveDataController.Instance.SaveData.videoLabels);
         Play("wait 2");
-        Assert.Equal("Night falls.", Line());
+        Assert.Equal("Night falls.", Line);
 
         // Load the save before it and play it again: now a click skips it.
         Play("key Escape", "wait 1", "click Canvas/Menu/Panel/Load", "wait 1", "click " + Slots + "Slot0/Bottom/Button",
             "click Canvas/YesNo/Yes", "wait 4");
-        Assert.Equal("I will always remember this moment.", Line());
+        Assert.Equal("I will always remember this moment.", Line);
         Play("mouse 0", "wait 0.5");
         Assert.True(Playing());
         Play("mouse 0");
         Assert.False(Playing());
         Play("wait 2");
-        Assert.Equal("Night falls.", Line());
+        Assert.Equal("Night falls.", Line);
         Assert.Equal(0, Player.ErrorCount);
     }
 }

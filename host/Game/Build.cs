@@ -101,6 +101,15 @@ internal static class Build
             });
     }
 
+    /// <summary>Button() whose label shows zh and follows the language (Loc).</summary>
+    public static Button LocButton(string name, Transform parent, string zh, string en, string ja, Object target = null,
+        string method = null, float x = 0, float y = 0)
+    {
+        var b = Button(name, parent, zh, target, method, null, x, y);
+        Loc(Label(b), zh, en, ja);
+        return b;
+    }
+
     /// <summary>The label of a button made by Button().</summary>
     public static TextMeshProUGUI Label(Component button) => button.transform.Find("Text").GetComponent<TextMeshProUGUI>();
 

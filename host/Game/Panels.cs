@@ -51,7 +51,7 @@ internal static class Panels
         Inspector.Set(backlog, "scrollRect", scroll);
         Inspector.Set(backlog, "itemPrefab", Assets.BacklogRow);
         On(backlog.onClose, ui, "OnBacklogClose");
-        Loc(Label(Button("Close", go.transform, "关闭", backlog, "Close", null, 700, 420)), "关闭", "Close", "閉じる");
+        LocButton("Close", go.transform, "关闭", "Close", "閉じる", backlog, "Close", 700, 420);
         go.SetActive(false);
         return backlog;
     }
@@ -68,10 +68,9 @@ internal static class Panels
         Loc(saveTitle, "存档", "Save", "セーブ");
         var loadTitle = Text("LoadTitle", go.transform, "", 300, 60, -600, 400);
         Loc(loadTitle, "读档", "Load", "ロード");
-        var back = Button("Back", go.transform, "返回", dc, "Close", null, 650, 400);
-        Loc(Label(back), "返回", "Back", "戻る");
-        var prev = PageButton("Prev", go.transform, "上一页", dc, "PrevPage", -150);
-        var next = PageButton("Next", go.transform, "下一页", dc, "NextPage", 150);
+        var back = LocButton("Back", go.transform, "返回", "Back", "戻る", dc, "Close", 650, 400);
+        var prev = PageButton("Prev", go.transform, "上一页", "Prev", "前へ", dc, "PrevPage", -150);
+        var next = PageButton("Next", go.transform, "下一页", "Next", "次へ", dc, "NextPage", 150);
         var slots = Ui("Slots", go.transform, 1500, 700).transform;
         for (int i = 0; i < dc.pageItemMax; i++) Slot(slots, i, i % 2 == 0 ? -380 : 380, 270 - (i / 2) * 180);
         Inspector.Set(dc, "fadeAnimator", fade);
@@ -84,11 +83,9 @@ internal static class Panels
         return dc;
     }
 
-    static Button PageButton(string name, Transform parent, string label, Object target, string method, float x)
+    static Button PageButton(string name, Transform parent, string zh, string en, string ja, Object target, string method, float x)
     {
-        var b = Button(name, parent, label, target, method, null, x, -400);
-        if (name == "Prev") Loc(Label(b), label, "Prev", "前へ");
-        else Loc(Label(b), label, "Next", "次へ");
+        var b = LocButton(name, parent, zh, en, ja, target, method, x, -400);
         b.gameObject.AddComponent<CanvasGroup>();
         b.gameObject.AddComponent<ButtonAnim>();
         Add<TMP_HoverColor>(b.gameObject, "text", Label(b));
@@ -109,12 +106,8 @@ internal static class Panels
         dc.hourText = Text("Hour", dc.bottom.transform, "", 150, 40, 300, 55);
         dc.contentText = Text("Content", dc.bottom.transform, "", 450, 80, 110, -20);
         dc.noDataBottom = Ui("NoData", s.transform, 700, 160);
-        var empty = Button("Empty", dc.noDataBottom.transform, "空", dc, "OnClick");
-        Loc(Label(empty), "空", "Empty", "空き");
-        Inspector.Set(dc, "emptyButton", empty);
-        var delete = Button("Delete", s.transform, "删除", dc, "OnTapDelete", null, 280, -50);
-        Loc(Label(delete), "删除", "Delete", "削除");
-        Inspector.Set(dc, "deleteButton", delete);
+        Inspector.Set(dc, "emptyButton", LocButton("Empty", dc.noDataBottom.transform, "空", "Empty", "空き", dc, "OnClick"));
+        Inspector.Set(dc, "deleteButton", LocButton("Delete", s.transform, "删除", "Delete", "削除", dc, "OnTapDelete", 280, -50));
     }
 
     /// <summary>Settings: sliders write through Config's setters, toggle groups call its On...Changed(int).</summary>
@@ -134,8 +127,8 @@ internal static class Panels
         Inspector.Set(config, "fullscreenToggleGroup", Group("Fullscreen", go.transform, config, "OnFullScreenModeChanged", -170, "Off", "On"));
         Inspector.Set(config, "radioButtonsVoiceStopType", Group("VoiceStop", go.transform, config, "OnTapRadioButtonVoiceStopType", -240, "NextVoice", "Click"));
         Inspector.Set(config, "skipUnreadToggleGroup", Group("SkipUnread", go.transform, config, "OnSkipUnreadChanged", -310, "Off", "On"));
-        Loc(Label(Button("Defaults", go.transform, "恢复默认", config, "OnTapDefaults", null, -200, -400)), "恢复默认", "Defaults", "初期設定");
-        Loc(Label(Button("Back", go.transform, "返回", config, "OnTapBack", null, 200, -400)), "返回", "Back", "戻る");
+        LocButton("Defaults", go.transform, "恢复默认", "Defaults", "初期設定", config, "OnTapDefaults", -200, -400);
+        LocButton("Back", go.transform, "返回", "Back", "戻る", config, "OnTapBack", 200, -400);
         go.SetActive(false);
         return config;
     }
@@ -169,10 +162,8 @@ internal static class Panels
         var go = Ui("YesNo", canvas, 800, 400);
         var dialog = go.AddComponent<YesNoDialogue>();
         dialog.messageText = Text("Message", go.transform, "", 700, 200, 0, 60);
-        dialog.yesButton = Button("Yes", go.transform, "是", null, null, null, -150, -120);
-        Loc(Label(dialog.yesButton), "是", "Yes", "はい");
-        dialog.noButton = Button("No", go.transform, "否", null, null, null, 150, -120);
-        Loc(Label(dialog.noButton), "否", "No", "いいえ");
+        dialog.yesButton = LocButton("Yes", go.transform, "是", "Yes", "はい", null, null, -150, -120);
+        dialog.noButton = LocButton("No", go.transform, "否", "No", "いいえ", null, null, 150, -120);
         return dialog;
     }
 }

@@ -44,7 +44,7 @@ using static Build;
 public static class GameHost
 {
     /// <summary>Starts the game as the Unity player would: fresh engine state saving under persistentDataPath,
-    /// the assets and scenes registered, StartScene loaded and one frame run.</summary>
+    /// the assets and scenes registered, StartScene loaded and its first half second run.</summary>
     public static void Boot(string persistentDataPath)
     {
         Player.Reset(persistentDataPath);
@@ -57,6 +57,7 @@ public static class GameHost
         Player.RegisterScene("ClearScene", ClearScene);
         SceneManager.LoadScene("StartScene");
         Player.Step();
+        Player.Run(0.5f);
     }
 
     /// <summary>The persistent managers, made with the first StartScene; they keep themselves across scene loads
@@ -163,8 +164,7 @@ public static class GameHost
 
     static Button TitleButton(Transform title, string name, string zh, string en, string ja, float x, float y, float rewriteY)
     {
-        var b = Button(name, title, zh, null, null, null, x, y);
-        Loc(Label(b), zh, en, ja);
+        var b = LocButton(name, title, zh, en, ja, null, null, x, y);
         Add<PositionModeChange>(b.gameObject, "configs", Positions(new Vector2(x, y), new Vector2(x, rewriteY)));
         return b;
     }
@@ -199,7 +199,7 @@ public static class GameHost
         gallery.canvasGroup = go.AddComponent<CanvasGroup>();
         gallery.itemRoot = Ui("Items", go.transform, 1400, 700);
         gallery.itemPrefab = Assets.GalleryTile;
-        Loc(Label(Button("Back", go.transform, "返回", gallery, "Close", null, 800, 470)), "返回", "Back", "戻る");
+        LocButton("Back", go.transform, "返回", "Back", "戻る", gallery, "Close", 800, 470);
 
         var viewerGo = Ui("Viewer", go.transform, 1920, 1080);
         var viewer = viewerGo.AddComponent<CGViewer>();

@@ -192,13 +192,12 @@ internal static class StoryScenes
             { "Title", "YesNoTitle", "返回标题", "Title", "タイトルへ" }, { "Exit", "YesNoExit", "退出游戏", "Exit", "終了" } };
         for (int i = 0; i < items.GetLength(0); i++)
         {
-            var b = Button(items[i, 0], panel.transform, items[i, 2], null, null, null, 0, 300 - i * 100);
-            Loc(Label(b), items[i, 2], items[i, 3], items[i, 4]);
+            var b = LocButton(items[i, 0], panel.transform, items[i, 2], items[i, 3], items[i, 4], null, null, 0, 300 - i * 100);
             On(b.onClick, Add<GameEventTrigger>(b.gameObject, "EventName", items[i, 1]), "TriggerEvent");
             On(b.onClick, Add<GameEventTrigger>(b.gameObject, "EventName", "ButtonClickSe"), "TriggerEvent");
         }
-        Loc(Label(Button("Config", panel.transform, "设置", menu, "OpenSettings", null, 0, -100)), "设置", "Settings", "設定");
-        Loc(Label(Button("Back", panel.transform, "返回", menu, "ToggleMenu", null, 0, -200)), "返回", "Back", "戻る");
+        LocButton("Config", panel.transform, "设置", "Settings", "設定", menu, "OpenSettings", 0, -100);
+        LocButton("Back", panel.transform, "返回", "Back", "戻る", menu, "ToggleMenu", 0, -200);
         go.SetActive(false);
         return menu;
     }

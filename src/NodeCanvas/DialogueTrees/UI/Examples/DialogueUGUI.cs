@@ -47,7 +47,6 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
 
         private bool _hidden, _hiddenWindow, _hiddenOptions, _hiddenFrame;
         private int _inputBlockedFrame = -1;
-        private bool _cancelling;
 
         private MainGameUI MainUI => mainGameUI ? mainGameUI : (mainGameUI = FindObjectOfType<MainGameUI>());
         private static GameAudioController Audio => GameAudioController.Instance;
@@ -362,8 +361,8 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
                 Audio.StopVoice();
         }
 
-        // Turns auto mode off; the toggle follows (its handler in MainGameUI sets autoMode again, so the guard
-        // stops any loop) and so does UIManager.sharedVariable.
+        // Turns auto mode off; the toggle follows (its handler in MainGameUI only sets autoMode and
+        // sharedVariable again) and so does UIManager.sharedVariable.
         public void CancelAuto()
         {
             autoMode = false;
@@ -378,17 +377,10 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
 
         private void Cancel(Toggle toggle, Action<SharedVariable> clear)
         {
-            if (_cancelling)
-                return;
-            _cancelling = true;
-            try
-            {
-                if (toggle)
-                    toggle.isOn = false;
-                if (UIManager.Instance)
-                    clear(UIManager.Instance.sharedVariable);
-            }
-            finally { _cancelling = false; }
+            if (toggle)
+                toggle.isOn = false;
+            if (UIManager.Instance)
+                clear(UIManager.Instance.sharedVariable);
         }
 
         // After a load: shows the saved last line in full, unless the tree already shows a line of its own.
