@@ -11,7 +11,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         private readonly Task task;
         internal AsyncOperationHandle(Task task) { this.task = task; }
         public Task Task => task ?? Task.CompletedTask;
-        public bool IsDone => Task.IsCompleted;
     }
 
     public struct AsyncOperationHandle<T>
@@ -19,7 +18,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         private readonly Task<T> task;
         internal AsyncOperationHandle(Task<T> task) { this.task = task; }
         public Task<T> Task => task ?? System.Threading.Tasks.Task.FromResult(default(T));
-        public bool IsDone => Task.IsCompleted;
         /// <summary>The result once done; default (null) before that or on failure.</summary>
         public T Result => Task.IsCompleted ? Task.Result : default(T);
 

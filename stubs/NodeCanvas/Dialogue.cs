@@ -44,7 +44,6 @@ namespace NodeCanvas.DialogueTrees
     {
         string text { get; }
         AudioClip audio { get; }
-        string meta { get; }
     }
 
     [Serializable]
@@ -103,7 +102,6 @@ namespace NodeCanvas.DialogueTrees
     /// <summary>Choices for the UI: options maps each statement to the index passed to SelectOption.</summary>
     public class MultipleChoiceRequestInfo
     {
-        public IDialogueActor actor;
         public Dictionary<IStatement, int> options;
         /// <summary>Seconds to choose (0 = no limit).</summary>
         public float availableTime;
@@ -114,7 +112,6 @@ namespace NodeCanvas.DialogueTrees
 
         public MultipleChoiceRequestInfo(IDialogueActor actor, Dictionary<IStatement, int> options, float availableTime, Action<int> callback)
         {
-            this.actor = actor;
             this.options = options;
             this.availableTime = availableTime;
             var done = false;

@@ -9,12 +9,12 @@ using UnityEngine;
 
 namespace NodeCanvas.Framework
 {
-    public enum Status { Failure = 0, Success = 1, Running = 2, Resting = 3, Error = 4, Optional = 5 }
+    public enum Status { Failure = 0, Success = 1, Running = 2, Resting = 3, Error = 4 }
 
     /// <summary>A graph of nodes (a plain object, owned and ticked by a component such as DialogueTreeController).</summary>
     public abstract class Graph
     {
-        public enum UpdateMode { NormalUpdate = 0, LateUpdate = 1, FixedUpdate = 2, Manual = 3 }
+        public enum UpdateMode { NormalUpdate = 0 }
 
         private readonly List<Node> _nodes = new List<Node>();
         private Action<bool> _onFinish;
@@ -201,8 +201,7 @@ namespace NodeCanvas.Framework
 
     public class Connection
     {
-        public Connection(Node source, Node target) { sourceNode = source; targetNode = target; }
-        public Node sourceNode { get; }
+        public Connection(Node source, Node target) { targetNode = target; }
         public Node targetNode { get; }
     }
 }

@@ -9,15 +9,10 @@ namespace NodeCanvas.Framework
     public abstract class Task
     {
         [NonSerialized] private Component _agent;
-        [NonSerialized] private IBlackboard _blackboard;
-
-        public Component agent => _agent;
-        public IBlackboard blackboard => _blackboard;
 
         internal void SetOwner(Component newAgent, IBlackboard bb)
         {
             if (newAgent != null) _agent = newAgent;
-            _blackboard = bb;
         }
 
         /// <summary>Runs the routine on the agent's MonoBehaviour; code before the first yield runs inside this call.</summary>

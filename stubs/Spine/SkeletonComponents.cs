@@ -16,9 +16,9 @@ namespace Spine.Unity
 
     public class SkeletonUtilityBone : MonoBehaviour
     {
-        public enum Mode { Follow, Override }
+        public enum Mode { Override = 1 }
 
-        /// <summary>Follow: the GameObject follows the bone; Override: the bone follows the GameObject's transform.</summary>
+        /// <summary>Override: the bone follows the GameObject's transform.</summary>
         public Mode mode;
         public float overrideAlpha = 1f;
     }

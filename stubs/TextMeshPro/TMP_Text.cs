@@ -35,7 +35,6 @@ namespace TMPro
         public string text { get => m_text; set => m_text = value ?? ""; }
         public Color color { get => m_color; set => m_color = value; }
         public TMP_FontAsset font { get => m_font; set => m_font = value; }
-        public float fontSize { get => m_fontSize; set => m_fontSize = value; }
         public FontStyles fontStyle { get => m_fontStyle; set => m_fontStyle = value; }
         public bool enableAutoSizing { get => m_enableAutoSizing; set => m_enableAutoSizing = value; }
         public bool extraPadding { get => m_extraPadding; set => m_extraPadding = value; }

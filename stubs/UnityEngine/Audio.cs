@@ -24,14 +24,13 @@ namespace UnityEngine
         AudioClip() { }
 
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         /// <summary>Seconds: samples / frequency.</summary>
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 
@@ -49,13 +48,6 @@ namespace UnityEngine
         readonly List<KeyValuePair<AudioClip, float>> oneShots = new List<KeyValuePair<AudioClip, float>>();
 
         public bool isPlaying => playing;
-
-        /// <summary>Playback position in seconds.</summary>
-        public float time
-        {
-            get => position;
-            set => position = clip != null ? Mathf.Clamp(value, 0f, clip.length) : 0f;
-        }
 
         /// <summary>Stand-in only: the clips started with PlayOneShot that are still sounding.</summary>
         public List<AudioClip> playingOneShots

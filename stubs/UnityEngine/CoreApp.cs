@@ -10,19 +10,16 @@ namespace UnityEngine
     public static class Time
     {
         internal const float Frame = 1f / 60f;
-        internal static double t, ut;
+        internal static double t;
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime => Frame * timeScale;
         public static float unscaledDeltaTime => Frame;
-        public static float time => (float)t;
-        public static float unscaledTime => (float)ut;
-        public static float realtimeSinceStartup => (float)ut;
         public static int frameCount { get; private set; }
-        internal static void Advance() { frameCount++; t += deltaTime; ut += Frame; }
-        internal static void Reset() { t = ut = 0; frameCount = 0; timeScale = 1f; }
+        internal static void Advance() { frameCount++; t += deltaTime; }
+        internal static void Reset() { t = 0; frameCount = 0; timeScale = 1f; }
     }
 
-    public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
+    public enum FullScreenMode { FullScreenWindow = 1, Windowed = 3 }
 
     public struct Resolution
     {
@@ -68,7 +65,6 @@ namespace UnityEngine
         public static string dataPath { get; private set; }
         public static string streamingAssetsPath { get; private set; }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => true;
         public static event Func<bool> wantsToQuit;
 
         static Application() => SetPath(Path.Combine(Path.GetTempPath(), "unity-standin"));
@@ -135,8 +131,6 @@ namespace UnityEngine
         internal sealed class Data
         {
             public Dictionary<string, string> s = new Dictionary<string, string>();
-            public Dictionary<string, int> i = new Dictionary<string, int>();
-            public Dictionary<string, float> f = new Dictionary<string, float>();
         }
         static Data data;
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
@@ -155,16 +149,8 @@ namespace UnityEngine
 
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => D.s.TryGetValue(key, out var v) ? v : defaultValue;
-        public static int GetInt(string key) => GetInt(key, 0);
-        public static int GetInt(string key, int defaultValue) => D.i.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => D.f.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetString(string key, string value) { DeleteKey(key); D.s[key] = value; }
-        public static void SetInt(string key, int value) { DeleteKey(key); D.i[key] = value; }
-        public static void SetFloat(string key, float value) { DeleteKey(key); D.f[key] = value; }
-        public static bool HasKey(string key) => D.s.ContainsKey(key) || D.i.ContainsKey(key) || D.f.ContainsKey(key);
-        public static void DeleteKey(string key) { D.s.Remove(key); D.i.Remove(key); D.f.Remove(key); }
-        public static void DeleteAll() => data = new Data();
+        public static void DeleteKey(string key) { D.s.Remove(key); }
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -176,16 +162,10 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogWarning(object message) => Write("[Warning] ", message);
-        public static void LogWarning(object message, Object context) => Write("[Warning] ", message);
         public static void LogError(object message) => Write("[Error] ", message);
-        public static void LogError(object message, Object context) => Write("[Error] ", message);
         public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write("[Warning] ", string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write("[Error] ", string.Format(format, args));
         public static void LogException(Exception exception) => LogError(Describe(exception));
-        public static void LogException(Exception exception, Object context) => LogException(exception);
 
         /// <summary>One line: type, message and the first frame outside reflection.</summary>
         static string Describe(Exception e)
@@ -213,13 +193,8 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Pause = 19, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
-        KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6
+        Return = 13, Escape = 27, Space = 32, KeypadEnter = 271,
+        Mouse0 = 323, Mouse1, Mouse2
     }
 
     /// <summary>Device state for the current frame, fed through Player.PressKey/PressMouse/Scroll/MovePointer.</summary>
@@ -232,7 +207,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; internal set; } = new Vector3(960, 540, 0);
         public static Vector2 mouseScrollDelta => new Vector2(0, scroll);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetMouseButtonDown(int button) => buttons.Contains(button);
         public static bool GetMouseButton(int button) => buttons.Contains(button);
 

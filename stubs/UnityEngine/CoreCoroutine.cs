@@ -27,7 +27,6 @@ namespace UnityEngine
     {
         Action<AsyncOperation> handlers;
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0f;
         /// <summary>Raised when done; a handler added after that runs at once.</summary>
         public event Action<AsyncOperation> completed
         {

@@ -22,7 +22,6 @@ namespace UnityEngine
             set { if (this is Component c && !ReferenceEquals(c._go, null)) c._go._name = value; else _name = value; }
         }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => id;
         public override string ToString() => $"{name} ({GetType().FullName})";
 
         internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
@@ -53,8 +52,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Serial.Instantiate(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Serial.Instantiate(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-            => (T)Serial.Instantiate(original, parent, worldPositionStays);
 
         public static T FindObjectOfType<T>() where T : Object => Find<T>(false).FirstOrDefault();
         public static T FindObjectOfType<T>(bool includeInactive) where T : Object => Find<T>(includeInactive).FirstOrDefault();
@@ -100,16 +97,11 @@ namespace UnityEngine
             components.Add(_transform);
             Player.AddRoot(this, Player.activeScene);
         }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
 
         public GameObject gameObject => this;
         public Transform transform => _transform;
         public int layer { get; set; }
         public string tag { get => _tag; set => _tag = value; }
-        public bool CompareTag(string t) => _tag == t;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy
         {
@@ -131,7 +123,6 @@ namespace UnityEngine
         }
 
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag)
             => Player.SceneObjects(false).Where(g => g._tag == tag).ToArray();
 
@@ -207,17 +198,6 @@ namespace UnityEngine
                     foreach (var g in Descend(child._go, includeInactive)) yield return g;
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            if (Player.SendTo(this, methodName, value) == 0 && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError($"SendMessage {methodName} has no receiver!");
-        }
-        public void SendMessageUpwards(string methodName) => SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessageUpwards(string methodName, object value) => SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
         {
             int n = 0;
@@ -232,25 +212,12 @@ namespace UnityEngine
         internal GameObject _go;
         public GameObject gameObject => _go;
         public Transform transform => _go?._transform;
-        public string tag { get => _go.tag; set => _go.tag = value; }
-        public bool CompareTag(string t) => _go.CompareTag(t);
         public T GetComponent<T>() => _go.GetComponent<T>();
-        public Component GetComponent(Type type) => _go.GetComponent(type);
         public T[] GetComponents<T>() => _go.GetComponents<T>();
-        public bool TryGetComponent<T>(out T component) => _go.TryGetComponent(out component);
         public T GetComponentInChildren<T>() => _go.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => _go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => _go.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => _go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => _go.GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive) => _go.GetComponentInParent<T>(includeInactive);
-        public void SendMessage(string methodName) => _go.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => _go.SendMessage(methodName, value);
-        public void SendMessage(string methodName, SendMessageOptions options) => _go.SendMessage(methodName, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => _go.SendMessage(methodName, value, options);
-        public void SendMessageUpwards(string methodName) => _go.SendMessageUpwards(methodName);
-        public void SendMessageUpwards(string methodName, object value) => _go.SendMessageUpwards(methodName, value);
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) => _go.SendMessageUpwards(methodName, options);
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) => _go.SendMessageUpwards(methodName, value, options);
     }
 
@@ -262,7 +229,6 @@ namespace UnityEngine
             get => _enabled;
             set { if (_enabled == value) return; _enabled = value; Player.Refresh(this); }
         }
-        public bool isActiveAndEnabled => _enabled && _go != null && _go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -284,10 +250,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (var c in Player.coroutines) if (ReferenceEquals(c.owner, this) && c.routine == routine) c.done = true;
-        }
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && ReferenceEquals(routine.owner, this)) routine.done = true;
         }
         public void StopAllCoroutines()
         {

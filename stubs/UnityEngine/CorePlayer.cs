@@ -17,7 +17,6 @@ namespace UnityEngine
         internal static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
         internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
-        static readonly List<string> sceneOrder = new List<string>();
         static readonly List<AsyncOperation> pendingSceneOps = new List<AsyncOperation>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static string pendingScene;
@@ -54,7 +53,7 @@ namespace UnityEngine
                     foreach (var c in g.components) c.destroyed = true;
                 }
             live.Clear(); behaviours.Clear(); coroutines.Clear(); pendingDestroy.Clear(); pendingOps.Clear();
-            assets.Clear(); sceneBuilders.Clear(); sceneOrder.Clear(); pendingSceneOps.Clear();
+            assets.Clear(); sceneBuilders.Clear(); pendingSceneOps.Clear();
             activeScene = new SceneData("");
             dontDestroyScene = new SceneData("DontDestroyOnLoad");
             prefabScene = new SceneData("") { prefab = true };
@@ -71,7 +70,6 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, Action build)
         {
-            if (!sceneBuilders.ContainsKey(name)) sceneOrder.Add(name);
             sceneBuilders[name] = build;
         }
 
@@ -203,7 +201,7 @@ namespace UnityEngine
             var old = activeScene;
             foreach (var root in old.roots.ToArray()) DestroyNow(root);
             old.loaded = false;
-            activeScene = new SceneData(name) { buildIndex = sceneOrder.IndexOf(name) };
+            activeScene = new SceneData(name);
             building++;
             try { sceneBuilders[name](); }
             finally { EndBuild(); }

@@ -11,7 +11,6 @@ namespace UnityEngine
         static int nextHandle;
         public readonly int handle = ++nextHandle;
         public string name;
-        public int buildIndex = -1;
         public bool loaded = true, prefab;
         public readonly List<GameObject> roots = new List<GameObject>();
         public SceneData(string name) { this.name = name; }
@@ -51,7 +50,6 @@ namespace UnityEngine
             Player.pendingOps.Add(r);
             return r;
         }
-        public static ResourceRequest LoadAsync(string path) => LoadAsync<Object>(path);
 
         /// <summary>Registered assets stay loadable; nothing to free here.</summary>
         public static void UnloadAsset(Object assetToUnload) { }
@@ -70,21 +68,16 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public struct Scene : IEquatable<Scene>
     {
         internal readonly SceneData d;
         internal Scene(SceneData d) { this.d = d; }
         public string name => d?.name;
-        public int buildIndex => d?.buildIndex ?? -1;
         public int handle => d?.handle ?? 0;
         public bool isLoaded => d != null && d.loaded && !d.prefab;
         public bool IsValid() => isLoaded;
-        public int rootCount => d?.roots.Count ?? 0;
-        public GameObject[] GetRootGameObjects() => d?.roots.ToArray() ?? new GameObject[0];
-        public static bool operator ==(Scene a, Scene b) => a.d == b.d;
-        public static bool operator !=(Scene a, Scene b) => a.d != b.d;
         public bool Equals(Scene o) => d == o.d;
         public override bool Equals(object o) => o is Scene s && s.d == d;
         public override int GetHashCode() => handle;
@@ -99,7 +92,6 @@ namespace UnityEngine.SceneManagement
 
         /// <summary>The switch happens at the start of the next Player.Step.</summary>
         public static void LoadScene(string sceneName) => Player.RequestScene(sceneName, null);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Player.RequestScene(sceneName, null);
 
         /// <summary>Done after the switch on the next Player.Step; null if the scene is not registered.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName)

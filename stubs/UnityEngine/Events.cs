@@ -77,7 +77,6 @@ namespace UnityEngine.Events
         List<UnityAction> L => listeners ?? (listeners = new List<UnityAction>());
 
         public void AddListener(UnityAction call) { L.Add(call); }
-        public void RemoveListener(UnityAction call) { L.Remove(call); }
         public void RemoveAllListeners() { L.Clear(); }
 
         public void Invoke()
@@ -94,8 +93,6 @@ namespace UnityEngine.Events
         List<UnityAction<T0>> L => listeners ?? (listeners = new List<UnityAction<T0>>());
 
         public void AddListener(UnityAction<T0> call) { L.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { L.Remove(call); }
-        public void RemoveAllListeners() { L.Clear(); }
 
         public void Invoke(T0 arg0)
         {

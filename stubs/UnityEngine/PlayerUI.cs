@@ -1,4 +1,4 @@
-// Stand-in for Unity's pointer input through the EventSystem and for the renderer: Player.Click/Release/Hover/Drag and Player.Screen().
+// Stand-in for Unity's pointer input through the EventSystem and for the renderer: Player.Click/Hover/Drag and Player.Screen().
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -55,14 +55,6 @@ namespace UnityEngine
             Dispatch<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             Dispatch<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             Dispatch<IPointerClickHandler>(go, h => h.OnPointerClick(data));
-        }
-
-        /// <summary>Pointer up only (IPointerUpHandler), with the same checks as Click.</summary>
-        public static void Release(GameObject go)
-        {
-            if (!Reachable(go, "release", true)) return;
-            var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition };
-            Dispatch<IPointerUpHandler>(go, h => h.OnPointerUp(data));
         }
 
         /// <summary>Sets the Slider (or Scrollbar) on the object or above it to value, then pointer up.</summary>

@@ -102,8 +102,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_Value;
         public SliderEvent onValueChanged = new SliderEvent();
 
-        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }
-        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
 
         /// <summary>Clamped to minValue..maxValue; a change raises onValueChanged.</summary>
         public float value { get => m_Value; set => Set(value); }
