@@ -18,10 +18,16 @@ public abstract class GameTest : IDisposable
         GameHost.Boot(Data);
     }
 
-    /// <summary>Plays command lines as the host reads them from stdin (click PATH, key Space, wait 1 ...).</summary>
+    /// <summary>Plays command lines as the host reads them from stdin (click PATH, key Space, wait 1 ...); a PATH that does
+    /// not resolve fails the test there.</summary>
     protected static void Play(params string[] lines)
     {
-        foreach (var line in lines) Program.Command(line);
+        foreach (var line in lines)
+        {
+            var words = line.Split(' ');
+            if (words[0] is "click" or "hover" or "drag") Find(string.Join(" ", words[1..(words[0] == "drag" ? ^1 : ^0)]));
+            Program.Command(line);
+        }
     }
 
     protected static GameObject Find(string path) => Program.Resolve(path) ?? throw new Xunit.Sdk.XunitException("no object at " + path);
