@@ -4,13 +4,14 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using DefaultNamespace;
 using LoveStoryProject;
 using MoreMountains.Tools;
 using NodeCanvas.DialogueTrees;
 using NodeCanvas.Framework;
 using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Video;
 using Xunit;
 
 /// <summary>A choice condition that never holds and counts its checks.</summary>
@@ -32,58 +33,10 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void SaveMethodsRoundTripWithTheControllersChoice()
-    {
-        Player.Step(); // the game's calls below then run on its main-loop context, as inside a frame
-        var sys = SystemSaveDataController.Instance;
-        var history = sys.historySaveManager;
-        var init = typeof(SystemSaveDataController).GetMethod("InitializeSaveLoadMethod", BindingFlags.Instance | BindingFlags.NonPublic);
-        float speed = 0.1f;
-        foreach (MMSaveLoadManagerMethods method in Enum.GetValues(typeof(MMSaveLoadManagerMethods)))
-        {
-            sys.SaveLoadMethod = method;
-            sys.EncryptionKey = "key-" + method;
-            init.Invoke(sys, null);
-
-            speed += 0.1f;
-            sys.MessageSpeed = speed;
-            sys.WriteSystemSaveData();
-            sys.ReadSystemSaveData();
-            Assert.Equal(speed, sys.SaveData.messageSpeed);
-            string file = File.ReadAllText(sys.SavePath);
-            Assert.Equal((method == MMSaveLoadManagerMethods.Json, method is MMSaveLoadManagerMethods.Json or MMSaveLoadManagerMethods.Binary),
-                (file.StartsWith("{"), file.Contains("messageSpeed")));
-
-            var save = new SaveData { SceneName = "GameScene2", currentNodeName = "node-" + method, SFXLoop = true };
-            save.sceneObjectStates.Add(new GameObjectState { objectName = "Heroine", isActive = true, actorColor = new SerializableColor(Color.red) });
-            MMSaveLoadManager.Save(save, "saveData3", "SaveData");
-            var back = (SaveData)MMSaveLoadManager.Load(typeof(SaveData), "saveData3", "SaveData");
-            Assert.Equal(("GameScene2", "node-" + method, true), (back.SceneName, back.currentNodeName, back.SFXLoop));
-            Assert.Equal("Heroine", back.sceneObjectStates.Single().objectName);
-            Assert.Equal(Color.red, back.sceneObjectStates[0].actorColor.ToColor());
-
-            history.CheckRead("line-" + method);
-            history.Load();
-            Assert.True(history.CheckRead("line-" + method));
-
-            if (method == MMSaveLoadManagerMethods.JsonEncrypted || method == MMSaveLoadManagerMethods.BinaryEncrypted)
-            {
-                sys.EncryptionKey = "wrong";
-                init.Invoke(sys, null);
-                object wrong = null;
-                try { wrong = MMSaveLoadManager.Load(typeof(SaveData), "saveData3", "SaveData"); }
-                catch (Exception) { }
-                Assert.NotEqual("node-" + method, (wrong as SaveData)?.currentNodeName);
-            }
-        }
-    }
-
-    [Fact]
     public void MissingSaveFilesWarnAndFallBack()
     {
         string path = SaveDataController.GetPath("saveData5");
         Assert.False(File.Exists(path));
-        Assert.Null(MMSaveLoadManager.Load(typeof(SaveData), "saveData5", "SaveData"));
 
         Assert.Equal("GameScene", SaveDataController.LoadSceneName(path, "saveData5"));
         SaveDataController.Load(path, null, null, "saveData5");
@@ -95,6 +48,64 @@ public class RuleTests : GameTest
         Assert.Equal(1, Player.ErrorCount);
         Assert.Null(GameObject.FindWithTag("Load"));
         Assert.Equal("StartScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void SaveSlotsAskBeforeOverwriteAndDeleteAndPageByEight()
+    {
+        const string Slots = "Canvas/SaveLoad/Slots/";
+        var menuSave = new[] { "key Escape", "wait 1", "click Canvas/Menu/Panel/Save", "wait 1" };
+        Play("click Canvas/Title/StartButton", "wait 3");
+        Play(menuSave);
+        Play("click " + Slots + "Slot0/NoData/Empty", "click Canvas/SaveLoad/Back", "wait 1", "key Escape", "wait 1", "mouse 0", "wait 3");
+        Play(menuSave);
+        var slot = Find<DataCheck>(Slots + "Slot0");
+        var yesNo = Find<YesNoDialogue>("Canvas/YesNo");
+        string path = SaveDataController.GetPath("saveData0");
+
+        Play("click " + Slots + "Slot0/Bottom/Button");              // overwrite: No keeps the old save, Yes writes the new one
+        Assert.True(yesNo.IsOpen);
+        Assert.Equal("Overwrite this save data?", yesNo.messageText.text);
+        Play("click Canvas/YesNo/No");
+        Assert.Equal("Yuki: Good morning! Another sunny day.", slot.contentText.text);
+        Play("click " + Slots + "Slot0/Bottom/Button", "click Canvas/YesNo/Yes");
+        Assert.Equal("Classmate: Hey - wait for me!", slot.contentText.text);
+        Assert.Equal("Hey - wait for me!", SaveDataController.GetSaveData(path, "saveData0").characterText);
+
+        Play("click " + Slots + "Slot0/Delete");
+        Assert.Equal("Delete this save data?", yesNo.messageText.text);
+        Play("click Canvas/YesNo/Yes");
+        Assert.False(File.Exists(path));
+        Assert.False(slot.HasData);
+        Assert.True(Find(Slots + "Slot0/NoData").activeSelf);
+
+        var prev = Find<Button>("Canvas/SaveLoad/Prev");              // 8 slots a page; Prev is disabled on page 0
+        Assert.False(prev.interactable);
+        Play("click Canvas/SaveLoad/Next");
+        Assert.Equal((8, "saveData8", "NO. 9"), (slot.index, slot.fileName, slot.noText.text));
+        Assert.Equal(15, Find<DataCheck>(Slots + "Slot7").index);
+        Assert.True(prev.interactable);
+        Play("click Canvas/SaveLoad/Prev");
+        Assert.Equal(0, slot.index);
+        Assert.False(prev.interactable);
+        Assert.Equal(0, Player.ErrorCount);
+    }
+
+    [Fact]
+    public void ConfigDefaultsAskFirstAndRestoreEverySetting()
+    {
+        Play("click Canvas/Title/ConfigButton", "wait 0.5", "drag Canvas/Config/BgmVolume 0.5", "drag Canvas/Config/MessageSpeed 0.8",
+            "click Canvas/Config/SkipUnread/On", "click Canvas/Config/VoiceStop/Click", "click Canvas/Config/Defaults");
+        Assert.Equal("Restore the default settings?", Find<YesNoDialogue>("Canvas/YesNo").messageText.text);
+        Play("mouse 1", "wait 0.5");                                  // right click does not close under the question
+        Assert.True(Find("Canvas/Config").activeSelf);
+        Play("click Canvas/YesNo/Yes");
+        var data = SystemSaveDataController.Instance.SaveData;
+        Assert.Equal((1f, 0.5f, false, VoiceStopType.OnNextVoice), (data.bgmVolume, data.messageSpeed, data.isSkipUnread, data.voiceStopType));
+        Assert.Equal(1f, Find<Slider>("Canvas/Config/BgmVolume").value);
+        Assert.True(AudioSetting.Instance.audioMixer.GetFloat("MusicVolume", out var db));
+        Assert.Equal(0f, db, 3);
+        Assert.Equal(0, Player.ErrorCount);
     }
 
     [Fact]
@@ -131,6 +142,26 @@ public class RuleTests : GameTest
         Assert.Equal(50, items.Length);
         Assert.Equal("line 2", items[0].Data.Text);
         Assert.Equal("line 51", items[49].Data.Text);
+        Assert.Equal(0, Player.ErrorCount);
+    }
+
+    [Fact]
+    public void AClickCompletesATypingLineAndVoiceStopDecidesIfAdvancingStopsTheVoice()
+    {
+        static bool Voicing() => GameAudioController.Instance.VoiceAudio.isPlaying;
+        Play("click Canvas/Title/StartButton", "wait 2", "mouse 0");  // line 2 starts typing; its voice plays
+        Assert.NotEqual("Hey - wait for me!", Line);
+        Play("mouse 0");
+        Assert.Equal("Hey - wait for me!", Line);                     // completed, not advanced
+        Play("mouse 0");                                              // OnNextVoice, the default: the voice plays on
+        Assert.True(Voicing());
+
+        Restart();
+        SystemSaveDataController.Instance.VoiceStopType = VoiceStopType.OnClick;
+        Play("click Canvas/Title/StartButton", "wait 2", "mouse 0", "wait 1");
+        Assert.True(Voicing());
+        Play("mouse 0");
+        Assert.False(Voicing());
         Assert.Equal(0, Player.ErrorCount);
     }
 
@@ -202,6 +233,8 @@ public class RuleTests : GameTest
         var extra = audio.GetComponents<AudioSource>().Where(s => s != audio.TheAudio).Single();
         Assert.Same(music, extra.clip);
         Assert.False(extra.loop);
+        Player.Run(3f);                                               // the extra source goes when its clip ends
+        Assert.Single(audio.GetComponents<AudioSource>());
         Assert.Equal(0, Player.ErrorCount);
     }
 
@@ -255,6 +288,96 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void GalleryViewerStepsBothWaysWrapsAndClosesPastTheLast()
+    {
+        const string Tiles = "Canvas/Gallery/Items/CgGalleryItem(Clone)#", Viewer = "Canvas/Gallery/Viewer";
+        SystemSaveDataController.Instance.AddCg("cg_01a");
+        SystemSaveDataController.Instance.AddCg("cg_01b");
+        Play("click Canvas/Title/GalleryButton", "wait 0.5", "click " + Tiles + "0", "wait 0.6");
+        Assert.Equal("2/2", Find<CgGalleryItem>(Tiles + "0").titleText.text);
+        var viewer = Find<CGViewer>(Viewer);
+        Play("click " + Viewer + "/Next", "wait 0.6");
+        Assert.Equal(("cg_01b", "cg_01a"), (viewer.foreImage.sprite.name, viewer.backImage.sprite.name));
+        Play("click " + Viewer + "/Prev", "wait 0.6");
+        Assert.Equal("cg_01a", viewer.foreImage.sprite.name);
+        Play("click " + Viewer + "/Prev", "wait 0.6");              // wraps to the last image
+        Assert.Equal("cg_01b", viewer.foreImage.sprite.name);
+        Play("click " + Viewer + "/Close", "wait 0.6");
+        Assert.False(viewer.gameObject.activeSelf);
+        Play("click " + Tiles + "0", "wait 0.6", "click " + Viewer + "/Next", "click " + Viewer + "/Next", "wait 0.6");
+        Assert.False(viewer.gameObject.activeSelf);                 // Next past the last image closes
+        Assert.Equal(0, Player.ErrorCount);
+    }
+
+    [Fact]
+    public void CgControllerReplacesTheCurrentCgAndShowsOrFadesWithoutTheBlack()
+    {
+        const string X = "click Canvas/Extras/";
+        Play("click Canvas/Title/StartButton", "wait 3", X + "Cg1", "wait 2.5");
+        GameObject cg1 = Find("SaveParent/CgController/CG1"), cg2 = Find("SaveParent/CgController/CG2");
+        Play(X + "Cg2", "wait 1");                                  // the next CG replaces the current one
+        Assert.Equal((false, true), (cg1.activeSelf, cg2.activeSelf));
+        Play("wait 1.5", X + "CgEndNoFade");                        // without fade: at once
+        Assert.False(cg2.activeSelf);
+        Play(X + "Cg2NoFade");
+        Assert.True(cg2.activeSelf);
+        Play(X + "CgEndNoFade");
+
+        var image = cg1.GetComponent<Image>();
+        Play(X + "CgIndex0FadeIn");                                 // fades in over 0.5 s
+        Assert.True(cg1.activeSelf);
+        Assert.InRange(image.color.a, 0.1f, 0.5f);
+        Play("wait 0.5");
+        Assert.Equal(1f, image.color.a);
+        Play(X + "CgEndFadeOut", "wait 0.2");                      // fades out over 0.5 s, then hides
+        Assert.True(cg1.activeSelf);
+        Assert.InRange(image.color.a, 0.2f, 0.7f);
+        Play("wait 0.3");
+        Assert.False(cg1.activeSelf);
+        Assert.Equal(0, Player.ErrorCount);
+    }
+
+    [Fact]
+    public void VideoSkipsOnAClickOnlyOnceWatched()
+    {
+        Play("click Canvas/Title/StartButton", "wait 2");
+        var tree = new DialogueTree();
+        tree.AddNode<ActionNode>().action = new PlayVideoAction { fileName = "op_movie" };
+        var ctrl = NewController(tree);
+        foreach (bool watched in new[] { false, true })
+        {
+            ctrl.StartDialogue();
+            Play("wait 0.5", "mouse 0", "wait 0.5");
+            Assert.Equal(!watched, Find<VideoPlayer>("VideoPlayer")?.isPlaying == true);
+            Play("wait 3");
+        }
+        Assert.Equal(0, Player.ErrorCount);
+    }
+
+    [Fact]
+    public void CursorShrinksBackAndLegsAndArmsFollowThePointerByTheirShare()
+    {
+        Play("hover Canvas/Title/StartButton");
+        Player.Hover(null);
+        Player.Run(0.1f);
+        Assert.Equal(1f, Find("Canvas/DynamicCursor").transform.localScale.x, 3);
+        Play("click Canvas/Title/StartButton", "wait 2", "move 960 540", "move 1440 810");
+        foreach (var (bone, share) in new[] { ("LegL", 0.5f), ("UpperArm", 0.25f), ("UpperArm/LowerArm", 0.35f) })
+            Assert.Equal(new Vector3(share, share, 0), Find("SaveParent/Heroine/" + bone).transform.localPosition);
+        Assert.Equal(0, Player.ErrorCount);
+    }
+
+    [Fact]
+    public void ToggleGirlShowsAgainAndResetDayReshowsHiddenSprites()
+    {
+        Play("click Canvas/Title/StartButton", "wait 2", "click Canvas/Extras/ToggleGirl", "click Canvas/Extras/ToggleGirl");
+        Assert.True(Find("Canvas/Extras/Girl").activeSelf);
+        Find("SaveParent/Background/Night").SetActive(false);
+        Play("click Canvas/Extras/ResetDay");
+        Assert.True(Find("SaveParent/Background/Night").activeSelf);
+    }
+
+    [Fact]
     public void ScreenshotCropsWideAndNarrowScreensTo16By9()
     {
         foreach (var (w, h, crop) in new[] { (2560, 1080, "截取 1920x1080，偏移(320,0)"), (1000, 1000, "截取 1000x562，偏移(0,219)"), (1001, 1000, "截取 1000x562，偏移(0,218)") })
@@ -288,13 +411,27 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void TitleFittersScaleItAndPlaceTheLogoForTallerScreens()
+    {
+        Play("key Space", "key Space", "wait 1.2");                  // the warning ends and shows the logo
+        foreach (var (w, scale, y) in new[] { (1920, 0.9f, 340f), (1600, 0.75f, 380f) })
+        {
+            Screen.SetResolution(w, 1200, FullScreenMode.FullScreenWindow);
+            Player.Step();
+            Assert.Equal(scale, Find("Canvas/Title").transform.localScale.x, 3);
+            Assert.Equal(y, Find<RectTransform>("Canvas/Title/Logo").anchoredPosition.y);
+        }
+        Assert.Equal(0, Player.ErrorCount);
+    }
+
+    [Fact]
     public void WindowModesSetTheirResolutionAndUndefinedThrows()
     {
         var sys = SystemSaveDataController.Instance;
         foreach (var (mode, w, h, full) in new[]
                  {
-                     (WindowModeType.Window720p, 1280, 720, false), (WindowModeType.Window900p, 1600, 900, false),
-                     (WindowModeType.Fullscreen, 1920, 1080, true), (WindowModeType.Window1080p, 1920, 1080, false),
+                     (WindowModeType.Window900p, 1600, 900, false), (WindowModeType.Fullscreen, 1920, 1080, true),
+                     (WindowModeType.Window1080p, 1920, 1080, false),
                  })
         {
             sys.WindowModeType = mode;

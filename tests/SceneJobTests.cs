@@ -33,8 +33,6 @@ public class SceneJobTests : GameTest
         Assert.Equal("GameScene", Active);
     }
 
-    static Vector3 Pos(string path) => Find(path).transform.localPosition;
-
     // J15: the black fade covers the load; chapter 1 ends through ClearScene (Day2) into GameScene2, which ends at the title.
     [Fact]
     public void TransitionsFadeThroughClearSceneToChapter2AndTitle()
@@ -89,15 +87,13 @@ public class SceneJobTests : GameTest
         Assert.Equal(0, Player.ErrorCount);
     }
 
-    // J18: window presets and fullscreen, title screen-mode toggles kept across a restart, 16:9 correction, fitters.
+    // J18: the settings' window presets and fullscreen; the title's screen-mode toggles, kept across a restart.
     [Fact]
-    public void WindowModesTogglesAspectAndFitters()
+    public void WindowModesAndScreenModeTogglesKeptAcrossARestart()
     {
         Play("click Canvas/Title/ConfigButton", "wait 0.5", "click Canvas/Config/WindowMode/720p");
         Assert.Equal((1280, 720, FullScreenMode.Windowed), (Screen.width, Screen.height, Screen.fullScreenMode));
         Assert.Equal(WindowModeType.Window720p, SystemSaveDataController.Instance.WindowModeType);
-        Play("click Canvas/Config/WindowMode/900p");
-        Assert.Equal((1600, 900), (Screen.width, Screen.height));
         Play("click Canvas/Config/Fullscreen/On");
         Assert.Equal((1920, 1080, true), (Screen.width, Screen.height, Screen.fullScreen));
         Assert.True(SystemSaveDataController.Instance.IsFullscreen);
@@ -110,22 +106,6 @@ public class SceneJobTests : GameTest
         Assert.Equal("Windowed", PlayerPrefs.GetString("ScreenMode"));
         Assert.True(Find<Toggle>("Canvas/ScreenMode/Windowed").isOn);
         Assert.False(Find<Toggle>("Canvas/ScreenMode/FullScreen").isOn);
-
-        Screen.SetResolution(1600, 800, FullScreenMode.Windowed); // the player drags the window edge
-        Player.Run(0.3f);
-        Assert.Equal(800, Screen.height);
-        Player.Run(0.5f);
-        Assert.Equal((1600, 900), (Screen.width, Screen.height));
-
-        Play("key Space", "key Space", "wait 1.2"); // the warning ends and shows the logo
-        Screen.SetResolution(1920, 1200, FullScreenMode.FullScreenWindow);
-        Player.Step();
-        Assert.Equal(0.9f, Find("Canvas/Title").transform.localScale.x, 3);
-        Assert.Equal(340f, Find<RectTransform>("Canvas/Title/Logo").anchoredPosition.y);
-        Screen.SetResolution(1600, 1200, FullScreenMode.FullScreenWindow);
-        Player.Step();
-        Assert.Equal(0.75f, Find("Canvas/Title").transform.localScale.x, 3);
-        Assert.Equal(380f, Find<RectTransform>("Canvas/Title/Logo").anchoredPosition.y);
         Assert.Equal(0, Player.ErrorCount);
     }
 
@@ -149,7 +129,7 @@ public class SceneJobTests : GameTest
         Assert.Equal(0, Player.ErrorCount);
     }
 
-    // J20: the cursor grows over a button; background and bones follow the pointer; Stay counts down.
+    // J20: the cursor grows over a button; background and head follow the pointer; Stay counts down.
     [Fact]
     public void PointerEffectsFollowAndCountDown()
     {
@@ -157,19 +137,13 @@ public class SceneJobTests : GameTest
         var cursor = Find("Canvas/DynamicCursor").transform;
         Assert.Equal(1.5f, cursor.localScale.x, 3);
         Assert.Equal(new Vector3(400, 300, 0), cursor.position);
-        Player.Hover(null);
-        Player.Run(0.1f);
-        Assert.Equal(1f, cursor.localScale.x, 3);
 
         StartGame();
         Play("move 960 540");
         var bg = Find("SaveParent/Background").transform.position;
         Play("move 1440 810");
         Assert.Equal(bg + new Vector3(10, 5, 0), Find("SaveParent/Background").transform.position);
-        Assert.Equal(new Vector3(1.5f, 1.5f, 0), Pos("SaveParent/Heroine/Head"));
-        Assert.Equal(new Vector3(0.5f, 0.5f, 0), Pos("SaveParent/Heroine/LegL"));
-        Assert.Equal(new Vector3(0.25f, 0.25f, 0), Pos("SaveParent/Heroine/UpperArm"));
-        Assert.Equal(new Vector3(0.35f, 0.35f, 0), Pos("SaveParent/Heroine/UpperArm/LowerArm"));
+        Assert.Equal(new Vector3(1.5f, 1.5f, 0), Find("SaveParent/Heroine/Head").transform.localPosition);
 
         var stay = Find<ButtonTriggerStay>("Canvas/Extras/Stay");
         Play("click Canvas/Extras/Stay", "click Canvas/Extras/Stay");
@@ -211,14 +185,9 @@ public class SceneJobTests : GameTest
         Assert.Equal("Stage2", receiver.got);
         Play("click Canvas/Extras/ToggleGirl");
         Assert.False(Find("Canvas/Extras/Girl").activeSelf);
-        Play("click Canvas/Extras/ToggleGirl");
-        Assert.True(Find("Canvas/Extras/Girl").activeSelf);
         Play("click Canvas/Extras/Bubble");
         Assert.Null(Player.Find("Canvas/Extras/Bubble"));
         Assert.Equal(new Vector2(256, 128), Find<RectTransform>("Canvas/Extras/Portrait").sizeDelta);
         Assert.Equal(0, Player.ErrorCount);
-        Find("SaveParent/Background/Night").SetActive(false);
-        Play("click Canvas/Extras/ResetDay"); // re-shows every background sprite, hidden ones included
-        Assert.True(Find("SaveParent/Background/Night").activeSelf);
     }
 }

@@ -18,6 +18,7 @@ public class StoryJobTests : GameTest
     /// <summary>New game from the title; the first line has typed out.</summary>
     static void NewGame() => Play("click Canvas/Title/StartButton", "wait 2");
 
+    // J1: the title starts a new game; after a clear it offers Rewrite, which starts one marked as a rewrite.
     [Fact]
     public void TitleStartsNewGameAndOffersRewriteAfterClear()
     {
@@ -42,6 +43,7 @@ public class StoryJobTests : GameTest
         Assert.Equal(0, Player.ErrorCount);
     }
 
+    // J2: the story shows its lines, takes a choice and runs its tasks through both chapters.
     [Fact]
     public void StoryShowsLinesTakesChoicesAndRunsItsTasks()
     {
@@ -76,6 +78,7 @@ public class StoryJobTests : GameTest
         Assert.Equal(0, Player.ErrorCount);
     }
 
+    // J3: the story's music, sounds and voices play, fade, replay, pause and stop.
     [Fact]
     public void AudioPlaysFadesReplaysPausesAndStops()
     {
@@ -102,13 +105,11 @@ public class StoryJobTests : GameTest
         Play("click Canvas/Dialogue/Options/ChoiceButton(Clone)#0", "wait 1", "key Space");
         Assert.Equal("sfx_rain", Audio.SFXAudio.clip.name);   // fades in over 0.5 s
         Assert.InRange(Audio.SFXAudio.volume, 0.01f, 0.5f);
-        Assert.Contains(Audio.GetComponents<AudioSource>(), s => s.clip != null && s.clip.name == "sfx_chime" && s.isPlaying);
         Play("wait 2");                                   // MusicController pauses: fades out over 1 s, then pauses
         Assert.Equal("The wind stops. All is quiet.", Line);
         Assert.False(Audio.TheAudio.isPlaying);
         Assert.Equal("bgm_morning", Audio.TheAudio.clip.name);
         Assert.Equal(1f, Audio.SFXAudio.volume);
-        Assert.Single(Audio.GetComponents<AudioSource>()); // the one-shot chime's source is gone
         Play("key Space", "wait 1.5");                    // MusicController continues
         Assert.True(Audio.TheAudio.isPlaying);
         Assert.Equal(1f, Audio.TheAudio.volume);
@@ -123,6 +124,7 @@ public class StoryJobTests : GameTest
         Assert.Equal(0, Player.ErrorCount);
     }
 
+    // J4: auto advances after its wait; skip stops at the first unread line unless set to skip those too.
     [Fact]
     public void AutoAdvancesAndSkipStopsAtUnreadLines()
     {
@@ -147,6 +149,7 @@ public class StoryJobTests : GameTest
         Assert.Equal(0, Player.ErrorCount);
     }
 
+    // J5: the hidden message window shows again on a click, without advancing.
     [Fact]
     public void HiddenMessageWindowShowsAgainOnClickWithoutAdvancing()
     {
@@ -161,6 +164,7 @@ public class StoryJobTests : GameTest
         Assert.Equal(0, Player.ErrorCount);
     }
 
+    // J6: the backlog opens with the lines read, replays a voice and closes on a right click.
     [Fact]
     public void BacklogOpensWithLinesReplaysVoiceAndClosesOnRightClick()
     {
@@ -183,6 +187,7 @@ public class StoryJobTests : GameTest
         Assert.Equal(0, Player.ErrorCount);
     }
 
+    // J7: the menu toggles; its actions go through game events and confirmations.
     [Fact]
     public void MenuTogglesAndItsActionsGoThroughEventsAndConfirmations()
     {

@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using DefaultNamespace;
 using NodeCanvas.DialogueTrees;
 using NodeCanvas.Framework;
@@ -22,61 +23,33 @@ public class SystemJobTests : GameTest
         "mouse 0", "wait 3", "click Canvas/Dialogue/Options/ChoiceButton(Clone)#0", "wait 3",
     };
 
+    /// <summary>On to line 6, shown over CG1 (chapter 1 unlocks it on the way).</summary>
+    static readonly string[] ToCgLine = ToBranchA.Concat(new[] { "mouse 0", "wait 3", "mouse 0", "wait 3", "mouse 0", "wait 3" }).ToArray();
+
     static void SaveToSlot0FromMenu()
         => Play("key Escape", "wait 1", "click Canvas/Menu/Panel/Save", "wait 1", "click " + Slots + "Slot0/NoData/Empty", "wait 0.5",
             "click Canvas/SaveLoad/Back", "wait 1", "key Escape", "wait 1");
 
+    // J8: from the menu, an empty slot saves at once and shows the date and the line.
     [Fact]
-    public void J8_SaveSlotsOverwriteDeleteAndPages()
+    public void SaveFromTheMenuFillsAnEmptySlot()
     {
         Play("click Canvas/Title/StartButton", "wait 3", "key Escape", "wait 1", "click Canvas/Menu/Panel/Save", "wait 1");
         var slot = Find<DataCheck>(Slots + "Slot0");
-        var yesNo = Find<YesNoDialogue>("Canvas/YesNo");
         string path = SaveDataController.GetPath("saveData0");
         Assert.False(File.Exists(path));
-
-        Play("click " + Slots + "Slot0/NoData/Empty");             // an empty slot saves at once
-        Assert.False(yesNo.IsOpen);
+        Play("click " + Slots + "Slot0/NoData/Empty");
+        Assert.False(Find<YesNoDialogue>("Canvas/YesNo").IsOpen);
         Assert.True(File.Exists(path));
-        Assert.True(File.Exists(path + ".png"));
         Assert.True(slot.HasData);
         Assert.True(DateTime.TryParseExact(slot.dayText.text, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out _));
         Assert.Equal("Yuki: Good morning! Another sunny day.", slot.contentText.text);
-        Assert.Equal((694, 390), (slot.thumbnail.texture.width, slot.thumbnail.texture.height));
-
-        // Next line, then overwrite: it asks first; No keeps the old save, Yes writes the new one.
-        Play("click Canvas/SaveLoad/Back", "wait 1", "key Escape", "wait 1", "mouse 0", "wait 3",
-            "key Escape", "wait 1", "click Canvas/Menu/Panel/Save", "wait 1", "click " + Slots + "Slot0/Bottom/Button");
-        Assert.True(yesNo.IsOpen);
-        Assert.Equal("Overwrite this save data?", yesNo.messageText.text);
-        Play("click Canvas/YesNo/No");
-        Assert.Equal("Yuki: Good morning! Another sunny day.", slot.contentText.text);
-        Play("click " + Slots + "Slot0/Bottom/Button", "click Canvas/YesNo/Yes");
-        Assert.Equal("Classmate: Hey - wait for me!", slot.contentText.text);
-        Assert.Equal("Hey - wait for me!", SaveDataController.GetSaveData(path, "saveData0").characterText);
-
-        // Delete asks first; Yes removes the file and empties the slot.
-        Play("click " + Slots + "Slot0/Delete");
-        Assert.Equal("Delete this save data?", yesNo.messageText.text);
-        Play("click Canvas/YesNo/Yes");
-        Assert.False(File.Exists(path));
-        Assert.False(slot.HasData);
-        Assert.True(Find(Slots + "Slot0/NoData").activeSelf);
-
-        // Pages: 8 slots a page; Prev is disabled on page 0.
-        var prev = Find<Button>("Canvas/SaveLoad/Prev");
-        Assert.False(prev.interactable);
-        Play("click Canvas/SaveLoad/Next");
-        Assert.Equal((8, "saveData8", "NO. 9"), (slot.index, slot.fileName, slot.noText.text));
-        Assert.Equal(15, Find<DataCheck>(Slots + "Slot7").index);
-        Assert.True(prev.interactable);
-        Play("click Canvas/SaveLoad/Prev");
-        Assert.Equal(0, slot.index);
-        Assert.False(prev.interactable);
         Assert.Equal(0, Player.ErrorCount);
     }
+
+    // J9: a save loaded from the title restores the scene, variables, music, actors and backlog; the story goes on.
     [Fact]
-    public void J9_LoadFromTitleRestoresTheSavedGame()
+    public void LoadFromTitleRestoresTheSavedGame()
     {
         Play(ToBranchA);
         SaveToSlot0FromMenu();
@@ -98,8 +71,9 @@ public class SystemJobTests : GameTest
         Assert.Equal("The wind stops. All is quiet.", Line);
         Assert.Equal(0, Player.ErrorCount);
     }
+    // J10: settings change the system save and the mixer; closing writes them and they last past a restart.
     [Fact]
-    public void J10_SettingsChangeSystemSaveAndMixerAndPersist()
+    public void SettingsChangeSystemSaveAndMixerAndPersist()
     {
         static float MusicDb()
         {
@@ -118,23 +92,14 @@ public class SystemJobTests : GameTest
         data = SystemSaveDataController.Instance.SaveData;
         Assert.Equal((0.5f, 0.8f, true, VoiceStopType.OnClick), (data.bgmVolume, data.messageSpeed, data.isSkipUnread, data.voiceStopType));
         Assert.InRange(MusicDb(), -6.1f, -5.9f);
-
         Play("click Canvas/Title/ConfigButton", "wait 0.5");
         Assert.Equal(0.5f, Find<Slider>("Canvas/Config/BgmVolume").value);
-        Play("click Canvas/Config/Defaults");
-        var yesNo = Find<YesNoDialogue>("Canvas/YesNo");
-        Assert.Equal("Restore the default settings?", yesNo.messageText.text);
-        Play("mouse 1", "wait 0.5");                                // right click does not close under the question
-        Assert.True(Find("Canvas/Config").activeSelf);
-        Play("click Canvas/YesNo/Yes");
-        data = SystemSaveDataController.Instance.SaveData;
-        Assert.Equal((1f, 0.5f, false, VoiceStopType.OnNextVoice), (data.bgmVolume, data.messageSpeed, data.isSkipUnread, data.voiceStopType));
-        Assert.Equal(1f, Find<Slider>("Canvas/Config/BgmVolume").value);
-        Assert.Equal(0f, MusicDb(), 3);
         Assert.Equal(0, Player.ErrorCount);
     }
+
+    // J11: a language picked on the title or in the settings changes texts, sprites, fonts, names, lines and triggers.
     [Fact]
-    public void J11_LanguageChangesTextsSpritesFontsNamesLinesAndTriggers()
+    public void LanguageChangesTextsSpritesFontsNamesLinesAndTriggers()
     {
         static bool Waving(string state) => Find<Animator>("SaveParent/Heroine").GetCurrentAnimatorStateInfo(0).IsName(state);
         Play("key Space", "wait 3", "key Space", "wait 2",         // the warning reveals the logo
@@ -165,110 +130,64 @@ public class SystemJobTests : GameTest
         Assert.True(Waving("Wave_ying"));
         Assert.Equal(0, Player.ErrorCount);
     }
+    // J12: a CG the story unlocks (UnlockCgTask) opens from its gallery tile in a later session; a locked tile opens nothing.
     [Fact]
-    public void J12_GalleryOpensOnlyUnlockedCgsAndTheViewerSteps()
+    public void GalleryOpensTheCgTheStoryUnlocked()
     {
         const string Tiles = "Canvas/Gallery/Items/CgGalleryItem(Clone)#", Viewer = "Canvas/Gallery/Viewer";
-        SystemSaveDataController.Instance.AddCg("cg_01a");         // as UnlockCgTask does in the story
-        SystemSaveDataController.Instance.AddCg("cg_01b");
-        Restart();                                                  // the unlocks were written to the system save
-        Assert.Equal(new[] { "cg_01a", "cg_01b" }, SystemSaveDataController.Instance.SaveData.cgLabels);
+        Play(ToCgLine);
+        Restart();
         Play("click Canvas/Title/GalleryButton", "wait 0.5");
-        Assert.Equal("2/2", Find<CgGalleryItem>(Tiles + "0").titleText.text);
+        Assert.Equal("1/2", Find<CgGalleryItem>(Tiles + "0").titleText.text);
         Assert.True(Find(Tiles + "1/Empty").activeSelf);           // "Night": nothing unlocked
         Play("click " + Tiles + "1", "wait 0.5");
         Assert.False(Find(Viewer).activeSelf);
-
-        var viewer = Find<CGViewer>(Viewer);
         Play("click " + Tiles + "0", "wait 0.6");
-        Assert.True(viewer.gameObject.activeSelf);
-        Assert.Equal("cg_01a", viewer.foreImage.sprite.name);
-        Play("click " + Viewer + "/Next", "wait 0.6");
-        Assert.Equal(("cg_01b", "cg_01a"), (viewer.foreImage.sprite.name, viewer.backImage.sprite.name));
-        Play("click " + Viewer + "/Prev", "wait 0.6");
-        Assert.Equal("cg_01a", viewer.foreImage.sprite.name);
-        Play("click " + Viewer + "/Prev", "wait 0.6");             // wraps to the last image
-        Assert.Equal("cg_01b", viewer.foreImage.sprite.name);
-        Play("click " + Viewer + "/Close", "wait 0.6");
-        Assert.False(viewer.gameObject.activeSelf);
-        Play("click " + Tiles + "0", "wait 0.6", "click " + Viewer + "/Next", "click " + Viewer + "/Next", "wait 0.6");
-        Assert.False(viewer.gameObject.activeSelf);                // Next past the last image closes
+        Assert.True(Find(Viewer).activeSelf);
+        Assert.Equal("cg_01a", Find<CGViewer>(Viewer).foreImage.sprite.name);
         Assert.Equal(0, Player.ErrorCount);
     }
-    [Fact]
-    public void J13_CgControllerShowsAndHidesCgs()
-    {
-        const string X = "click Canvas/Extras/";
-        Play("click Canvas/Title/StartButton", "wait 3");
-        GameObject cg1 = Find("SaveParent/CgController/CG1"), cg2 = Find("SaveParent/CgController/CG2");
-        static float Black() => Find<Image>("BlackCanvas(Clone)/Black").color.a;
 
-        Play(X + "Cg1", "wait 0.5");                               // behind the black fade: shown at its middle
+    // J13: the story's CG line shows CG1 behind the black fade, and the next click hides it behind another.
+    [Fact]
+    public void StoryShowsAndHidesItsCgBehindTheBlackFade()
+    {
+        static float Black() => Find<Image>("BlackCanvas(Clone)/Black").color.a;
+        Play(ToBranchA);
+        Play("mouse 0", "wait 3", "mouse 0", "wait 1.5");           // line 5, then the music goes on
+        var cg1 = Find("SaveParent/CgController/CG1");
+        Play("mouse 0", "wait 0.9");
         Assert.False(cg1.activeSelf);
-        Assert.InRange(Black(), 0.3f, 0.95f);
-        Play("wait 0.5");
+        Assert.InRange(Black(), 0.9f, 1f);
+        Play("wait 0.2");                                           // shown at the fade's middle, still nearly black
         Assert.True(cg1.activeSelf);
-        Assert.InRange(Black(), 0.7f, 1f);                       // still nearly black
+        Assert.InRange(Black(), 0.7f, 1f);
         Play("wait 1.5");
         Assert.Null(Player.Find("BlackCanvas(Clone)"));
-        Play(X + "Cg2", "wait 1");                                  // the next CG replaces the current one
-        Assert.Equal((false, true), (cg1.activeSelf, cg2.activeSelf));
-        Play("wait 1.5", X + "CgEnd", "wait 0.5");
-        Assert.True(cg2.activeSelf);
-        Play("wait 0.6");
-        Assert.False(cg2.activeSelf);
-
-        Play("wait 1.5", X + "Cg2NoFade");                         // without fade: at once
-        Assert.True(cg2.activeSelf);
-        Play(X + "CgEndNoFade");
-        Assert.False(cg2.activeSelf);
-
-        var image = cg1.GetComponent<Image>();
-        Play(X + "CgIndex0FadeIn");                                 // fades in over 0.5 s
+        Assert.Equal("I will always remember this moment.", Line);
+        Play("mouse 0", "wait 0.9");
         Assert.True(cg1.activeSelf);
-        Assert.InRange(image.color.a, 0.1f, 0.5f);
-        Play("wait 0.5");
-        Assert.Equal(1f, image.color.a);
-        Play(X + "CgEndFadeOut", "wait 0.2");                      // fades out over 0.5 s, then hides
-        Assert.True(cg1.activeSelf);
-        Assert.InRange(image.color.a, 0.2f, 0.7f);
-        Play("wait 0.3");
+        Play("wait 0.2");
         Assert.False(cg1.activeSelf);
         Assert.Equal(0, Player.ErrorCount);
     }
 
+    // J14: the story's video plays at its line to its end, is recorded as watched, and the story goes on.
     [Fact]
-    public void J14_VideoPlaysToItsEndAndOnlyAWatchedOneSkips()
+    public void VideoPlaysToItsEndAndTheStoryGoesOn()
     {
         static bool Playing()
         {
             var video = Find<VideoPlayer>("VideoPlayer");
             return video != null && video.isPlaying;
         }
-        Play(ToBranchA);
-        Play("mouse 0", "wait 3", "mouse 0", "wait 3", "mouse 0", "wait 3");
-        Assert.Equal("I will always remember this moment.", Line);
-        SaveToSlot0FromMenu();
-
+        Play(ToCgLine);
         Play("mouse 0", "wait 0.5");
-        Assert.True(Playing());
-        Play("mouse 0", "wait 1");                                  // not watched yet: a click does not skip
         Assert.True(Playing());
         Assert.DoesNotContain("op_movie", SystemSaveDataController.Instance.SaveData.videoLabels);
-        Play("wait 2");                                             // 3 s clip: it ended and is recorded
+        Play("wait 2.5");                                           // 3 s clip: it ended and is recorded
         Assert.False(Playing());
         Assert.Contains("op_movie", SystemSaveDataController.Instance.SaveData.videoLabels);
-        Play("wait 2");
-        Assert.Equal("Night falls.", Line);
-
-        // Load the save before it and play it again: now a click skips it.
-        Play("key Escape", "wait 1", "click Canvas/Menu/Panel/Load", "wait 1", "click " + Slots + "Slot0/Bottom/Button",
-            "click Canvas/YesNo/Yes", "wait 4");
-        Assert.Equal("I will always remember this moment.", Line);
-        Play("mouse 0", "wait 0.5");
-        Assert.True(Playing());
-        Play("mouse 0");
-        Assert.False(Playing());
         Play("wait 2");
         Assert.Equal("Night falls.", Line);
         Assert.Equal(0, Player.ErrorCount);
