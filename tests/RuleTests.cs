@@ -32,6 +32,21 @@ public class RuleTests : GameTest
         return ctrl;
     }
 
+    /// <summary>A controller whose tree runs the tasks one after another.</summary>
+    static DialogueTreeController Chain(params ActionTask[] tasks)
+    {
+        var tree = new DialogueTree();
+        DTNode last = null;
+        foreach (var task in tasks)
+        {
+            var node = tree.AddNode<ActionNode>();
+            node.action = task;
+            if (last != null) tree.ConnectNodes(last, node);
+            last = node;
+        }
+        return NewController(tree);
+    }
+
     [Fact]
     public void MissingSaveFilesWarnAndFallBack()
     {
@@ -205,23 +220,10 @@ public class RuleTests : GameTest
         Player.RegisterAsset("Audio/dup", music);
         Player.RegisterAsset("Voice/dup", voice);
 
-        var tree = new DialogueTree();
-        var tasks = new[]
-        {
-            new PlayAudioTask { audioName = "" },
+        Chain(new PlayAudioTask { audioName = "" },
             new PlayAudioTask { audioName = "dup", playAsMusic = true, playAsVoice = true, useNewSFX = true, fadeInTime = 0f, fadeOutTime = 0f },
             new PlayAudioTask { audioName = "dup", playAsVoice = true, useNewSFX = true },
-            new PlayAudioTask { audioName = "dup", useNewSFX = true, loop = true },
-        };
-        DTNode last = null;
-        foreach (var task in tasks)
-        {
-            var node = tree.AddNode<ActionNode>();
-            node.action = task;
-            if (last != null) tree.ConnectNodes(last, node);
-            last = node;
-        }
-        NewController(tree).StartDialogue();
+            new PlayAudioTask { audioName = "dup", useNewSFX = true, loop = true }).StartDialogue();
         Player.Run(0.2f);
 
         Assert.True(Logged("[Warning] PlayAudioTask: audioName is null or empty."));
@@ -235,6 +237,21 @@ public class RuleTests : GameTest
         Assert.False(extra.loop);
         Player.Run(3f);                                               // the extra source goes when its clip ends
         Assert.Single(audio.GetComponents<AudioSource>());
+        Assert.Equal(0, Player.ErrorCount);
+    }
+
+    [Fact]
+    public void PlayAudioTaskFadesMusicAndSfxInOverTheirTimes()
+    {
+        var audio = GameAudioController.Instance;
+        Chain(new PlayAudioTask { audioName = "bgm_morning", playAsMusic = true, fadeInTime = 1f },
+            new PlayAudioTask { audioName = "sfx_rain", fadeInTime = 0.5f }).StartDialogue();
+        Player.Run(0.25f);
+        Assert.InRange(audio.SFXAudio.volume, 0.1f, 0.9f);
+        Player.Run(0.25f);
+        Assert.InRange(audio.TheAudio.volume, 0.1f, 0.9f);
+        Player.Run(1f);
+        Assert.Equal((1f, 1f), (audio.TheAudio.volume, audio.SFXAudio.volume));
         Assert.Equal(0, Player.ErrorCount);
     }
 
@@ -341,9 +358,7 @@ public class RuleTests : GameTest
     public void VideoSkipsOnAClickOnlyOnceWatched()
     {
         Play("click Canvas/Title/StartButton", "wait 2");
-        var tree = new DialogueTree();
-        tree.AddNode<ActionNode>().action = new PlayVideoAction { fileName = "op_movie" };
-        var ctrl = NewController(tree);
+        var ctrl = Chain(new PlayVideoAction { fileName = "op_movie" });
         foreach (bool watched in new[] { false, true })
         {
             ctrl.StartDialogue();

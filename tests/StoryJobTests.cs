@@ -82,14 +82,9 @@ public class StoryJobTests : GameTest
     [Fact]
     public void AudioPlaysFadesReplaysPausesAndStops()
     {
-        Play("click Canvas/Title/StartButton");
-        for (int i = 0; i < 300 && !Audio.TheAudio.isPlaying; i++) Player.Step();
-        Assert.Equal("bgm_morning", Audio.TheAudio.clip.name);
-        float start = Audio.TheAudio.volume;
-        Player.Run(0.5f);
-        Assert.InRange(Audio.TheAudio.volume, start + 0.3f, 0.9f); // fading in over 1 s
-        Player.Run(1f);
-        Assert.Equal(1f, Audio.TheAudio.volume);
+        NewGame();
+        Assert.True(Audio.TheAudio.isPlaying);
+        Assert.Equal(("bgm_morning", 1f), (Audio.TheAudio.clip.name, Audio.TheAudio.volume)); // faded in
 
         Play("mouse 0");
         Assert.True(Audio.SFXAudio.isPlaying);
@@ -103,13 +98,12 @@ public class StoryJobTests : GameTest
 
         Play("key Space", "wait 2", "key Space", "wait 1", "mouse 0", "wait 1");
         Play("click Canvas/Dialogue/Options/ChoiceButton(Clone)#0", "wait 1", "key Space");
-        Assert.Equal("sfx_rain", Audio.SFXAudio.clip.name);   // fades in over 0.5 s
-        Assert.InRange(Audio.SFXAudio.volume, 0.01f, 0.5f);
+        Assert.True(Audio.SFXAudio.isPlaying);
+        Assert.Equal("sfx_rain", Audio.SFXAudio.clip.name);
         Play("wait 2");                                   // MusicController pauses: fades out over 1 s, then pauses
         Assert.Equal("The wind stops. All is quiet.", Line);
         Assert.False(Audio.TheAudio.isPlaying);
         Assert.Equal("bgm_morning", Audio.TheAudio.clip.name);
-        Assert.Equal(1f, Audio.SFXAudio.volume);
         Play("key Space", "wait 1.5");                    // MusicController continues
         Assert.True(Audio.TheAudio.isPlaying);
         Assert.Equal(1f, Audio.TheAudio.volume);
