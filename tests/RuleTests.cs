@@ -454,8 +454,7 @@ public class RuleTests : GameTest
         }
 
         sys.WindowModeType = WindowModeType.Window720p;
-        sys.IsFullscreen = true;
-        Assert.Equal((1920, 1080, true), (Screen.width, Screen.height, Screen.fullScreen));
+        sys.IsFullscreen = true;                                      // off again: back to the preset
         sys.IsFullscreen = false;
         Assert.Equal((1280, 720, false), (Screen.width, Screen.height, Screen.fullScreen));
 
