@@ -71,6 +71,7 @@ public class SystemJobTests : GameTest
         Assert.Equal("The wind stops. All is quiet.", Line);
         Assert.Equal(0, Player.ErrorCount);
     }
+
     // J10: settings change the system save and the mixer; closing writes them and they last past a restart.
     [Fact]
     public void SettingsChangeSystemSaveAndMixerAndPersist()
@@ -130,6 +131,7 @@ public class SystemJobTests : GameTest
         Assert.True(Waving("Wave_ying"));
         Assert.Equal(0, Player.ErrorCount);
     }
+
     // J12: a CG the story unlocks (UnlockCgTask) opens from its gallery tile in a later session; a locked tile opens nothing.
     [Fact]
     public void GalleryOpensTheCgTheStoryUnlocked()
