@@ -153,8 +153,10 @@ public class StoryJobTests : GameTest
         NewGame();
         Play("click Canvas/MainGameUI/Close");
         Assert.False(Find("Canvas/Dialogue/Window").activeSelf);
+        Assert.False(Find("Canvas/MainGameUI").activeSelf);
         Play("mouse 0");
         Assert.True(Find("Canvas/Dialogue/Window").activeSelf);
+        Assert.True(Find("Canvas/MainGameUI").activeSelf);
         Assert.Equal("Good morning! Another sunny day.", Line);
         Play("mouse 0", "wait 1");
         Assert.Equal("Hey - wait for me!", Line);

@@ -1,4 +1,4 @@
-// The game's message window: shows the dialogue tree's lines and choices (written from its callers in src).
+// The game's own DialogueUGUI (its source is missing; written from its callers).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +13,8 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
     /// Listens to the dialogue tree's subtitle and choice requests. A line is cut into rows by
     /// SpeecController and typed out a page at a time (a page holds SpeecController.lines rows). A
     /// click or the advance key completes a page still appearing, then shows the next page or
-    /// continues the tree; auto and skip modes advance by themselves.
+    /// continues the tree; auto and skip modes advance by themselves. Hiding the window hides
+    /// MainGameUI's bar with it until the window shows again.
     /// </summary>
     public class DialogueUGUI : MonoBehaviour
     {
@@ -23,7 +24,7 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
         public RectTransform optionsGroup;
         public Button choiceButtonPrefab;      // a Button with a TextMeshProUGUI child
         public GameObject choiceFrame;
-        public MainGameUI mainGameUI;          // found in the scene when left empty
+        public MainGameUI mainGameUI;
 
         [SerializeField] private float minCharsPerSecond = 10f;   // at MessageSpeed 0; at 1 a page shows at once
         [SerializeField] private float maxCharsPerSecond = 100f;
@@ -40,15 +41,21 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
         private float _choiceTimeLeft;
 
         private string[] _lines = new string[0];
-        private int _page, _pageLength;
-        private float _shown, _waited;
-        private bool _pageDone, _currentRead;
-        private string _voiceName, _loadedText;
+        private int _page;
+        private int _pageLength;
+        private float _shown;
+        private float _waited;
+        private bool _pageDone;
+        private bool _currentRead;
+        private string _voiceName;
+        private string _loadedText;
 
-        private bool _hidden, _hiddenWindow, _hiddenOptions, _hiddenFrame;
+        private bool _hidden;
+        private bool _hiddenWindow;
+        private bool _hiddenOptions;
+        private bool _hiddenFrame;
         private int _inputBlockedFrame = -1;
 
-        private MainGameUI MainUI => mainGameUI ? mainGameUI : (mainGameUI = FindObjectOfType<MainGameUI>());
         private static GameAudioController Audio => GameAudioController.Instance;
         private static SystemSaveDataController Settings => SystemSaveDataController.Instance;
         private int Rows => Math.Max(1, speecController.lines);
@@ -71,12 +78,15 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
             DialogueTree.OnDialogueFinished -= OnDialogueFinished;
         }
 
-        private void OnDialogueStarted(DialogueTree tree) => _hidden = false;
+        private void OnDialogueStarted(DialogueTree tree)
+        {
+            Unhide();
+        }
 
         private void OnDialogueFinished(DialogueTree tree)
         {
             _current = null;
-            _hidden = false;
+            Unhide();
             ClearChoices();
             SetWindow(false);
             if (UIManager.Instance && UIManager.Instance.Status == UIManager.UiStatus.MessageWindow)
@@ -89,7 +99,7 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
             _inputBlockedFrame = Time.frameCount;
             ClearChoices();
             _current = info;
-            _hidden = false;
+            Unhide();
             if (UIManager.Instance)
             {
                 UIManager.Instance.Status = UIManager.UiStatus.MessageWindow;
@@ -107,8 +117,7 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
             ShowLine(info.actor != null ? info.actor.name : "", text, ActorColor(info.actor), skipMode || text == _loadedText);
             _loadedText = null;
 
-            if (MainUI && MainUI.replayVoiceButton)
-                MainUI.replayVoiceButton.gameObject.SetActive(_voiceName != null);
+            mainGameUI.replayVoiceButton.gameObject.SetActive(_voiceName != null);
             // No voices while skipping.
             if (_voiceName != null && !skipMode && Audio)
                 Audio.PlayVoice(_voiceName);
@@ -121,10 +130,8 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
             CancelSkip();
             ClearChoices();
             _choice = info;
-            _hidden = false;
+            Unhide();
             _choiceTimeLeft = info.availableTime;
-            if (!info.showLastStatement)
-                SetWindow(false);
             if (choiceFrame)
                 choiceFrame.SetActive(info.ShowFrame);
             optionsGroup.gameObject.SetActive(true);
@@ -153,14 +160,19 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
 
             if (_hidden)
             {
-                if (pressed) ShowAgain();
+                if (pressed)
+                    ShowAgain();
                 return;
             }
             if (_choice != null)
             {
                 // Time running out picks the first option shown.
-                if (_choiceTimeLeft > 0 && (_choiceTimeLeft -= Time.deltaTime) <= 0)
-                    SelectOption(_firstOption);
+                if (_choiceTimeLeft > 0)
+                {
+                    _choiceTimeLeft -= Time.deltaTime;
+                    if (_choiceTimeLeft <= 0)
+                        SelectOption(_firstOption);
+                }
                 return;
             }
             if (_current == null)
@@ -171,7 +183,14 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
             if (!_pageDone)
             {
                 float speed = CharsPerSecond();
-                _shown = pressed || skipMode || speed <= 0 ? _pageLength : _shown + speed * Time.deltaTime;
+                if (pressed || skipMode || speed <= 0)
+                {
+                    _shown = _pageLength;
+                }
+                else
+                {
+                    _shown += speed * Time.deltaTime;
+                }
                 Reveal((int)_shown);
             }
             else if (pressed)
@@ -181,13 +200,20 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
             else if (skipMode)
             {
                 _waited += Time.deltaTime;
-                if (_waited >= (UIManager.Instance ? UIManager.Instance.ToSkippedTime(skipLineTime) : skipLineTime))
+                if (_waited >= UIManager.Instance.ToSkippedTime(skipLineTime))
                     Advance();
             }
             else if (autoMode)
             {
                 // The wait starts once the voice has ended.
-                _waited = Audio && Audio.VoiceAudio.isPlaying ? 0 : _waited + Time.deltaTime;
+                if (Audio && Audio.VoiceAudio.isPlaying)
+                {
+                    _waited = 0;
+                }
+                else
+                {
+                    _waited += Time.deltaTime;
+                }
                 if (_waited >= AutoWaitTime())
                     Advance();
             }
@@ -236,11 +262,9 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
         // that offset plus its full width.
         private void PlaceVoiceButton(string lastRow)
         {
-            if (!MainUI || !MainUI.replayVoiceButton)
-                return;
             string measured = lastRow.EndsWith("。") ? lastRow.Substring(0, lastRow.Length - 1) : lastRow;
             float offset = (speecController.Width - speecController.GetPreferredValues(measured)) / 2;
-            MainUI.UpdateVoicePosition(offset + speecController.GetPreferredValues(lastRow) + voiceButtonGap);
+            mainGameUI.UpdateVoicePosition(offset + speecController.GetPreferredValues(lastRow) + voiceButtonGap);
         }
 
         private float CharsPerSecond()
@@ -305,7 +329,10 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
         private void ClearChoices()
         {
             foreach (var button in _buttons)
-                if (button) Destroy(button.gameObject);
+            {
+                if (button)
+                    Destroy(button.gameObject);
+            }
             _buttons.Clear();
             _choice = null;
             _firstOption = -1;
@@ -332,12 +359,21 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
             _hiddenOptions = optionsGroup && optionsGroup.gameObject.activeSelf;
             _hiddenFrame = choiceFrame && choiceFrame.activeSelf;
             ShowGroups(false, false, false);
+            mainGameUI.Close();
         }
 
         private void ShowAgain()
         {
-            _hidden = false;
+            Unhide();
             ShowGroups(_hiddenWindow, _hiddenOptions, _hiddenFrame);
+        }
+
+        // Whatever ends the hiding brings the bar back.
+        private void Unhide()
+        {
+            if (_hidden)
+                mainGameUI.Open();
+            _hidden = false;
         }
 
         private void ShowGroups(bool window, bool options, bool frame)
@@ -366,28 +402,22 @@ namespace NodeCanvas.DialogueTrees.UI.Examples
         public void CancelAuto()
         {
             autoMode = false;
-            Cancel(MainUI ? MainUI.autoModeToggle : null, v => v.IsAuto = false);
+            mainGameUI.autoModeToggle.isOn = false;
+            UIManager.Instance.sharedVariable.IsAuto = false;
         }
 
         public void CancelSkip()
         {
             skipMode = false;
-            Cancel(MainUI ? MainUI.skipModeToggle : null, v => v.IsSkip = false);
-        }
-
-        private void Cancel(Toggle toggle, Action<SharedVariable> clear)
-        {
-            if (toggle)
-                toggle.isOn = false;
-            if (UIManager.Instance)
-                clear(UIManager.Instance.sharedVariable);
+            mainGameUI.skipModeToggle.isOn = false;
+            UIManager.Instance.sharedVariable.IsSkip = false;
         }
 
         // After a load: shows the saved last line in full, unless the tree already shows a line of its own.
         // When the tree requests that same line again it is not typed out a second time.
         public void OnLoadSaveData(string characterName, string characterText)
         {
-            _hidden = false;
+            Unhide();
             if (_current != null || string.IsNullOrEmpty(characterText))
                 return;
             var actor = FindObjectsOfType<DialogueActor>(true).FirstOrDefault(a => a.name == characterName);
