@@ -55,7 +55,5 @@ public enum TitleMode
 /// </summary>
 public enum MouseButton
 {
-    Left = 0,
-    Right = 1,
-    Middle = 2
+    Right = 1
 }

@@ -17,7 +17,7 @@ public class HLToggleGroupIndexed : MonoBehaviour
     {
     }
 
-    /// <summary>组内的 Toggle，为空时取子物体上的全部 Toggle</summary>
+    /// <summary>组内的 Toggle</summary>
     public List<Toggle> toggles;
 
     /// <summary>玩家选择时触发，参数为 Toggle 的序号（场景里连接到 Config 的 On...Changed(int)）</summary>
@@ -50,11 +50,6 @@ public class HLToggleGroupIndexed : MonoBehaviour
         if (_wired)
             return;
         _wired = true;
-
-        if (toggles.Count == 0)
-        {
-            toggles.AddRange(GetComponentsInChildren<Toggle>(true));
-        }
 
         for (int i = 0; i < toggles.Count; i++)
         {

@@ -7,21 +7,12 @@ using UnityEngine;
 /// </summary>
 public class TMP_HoverColor : MonoBehaviour
 {
-    /// <summary>为空时使用子物体上的 TextMeshProUGUI</summary>
     public TextMeshProUGUI text;
     public Color normalColor = Color.white;
     public Color disabledColor = Color.gray;
 
     public void ChangeStatus(bool interactable)
     {
-        if (text == null)
-        {
-            text = GetComponentInChildren<TextMeshProUGUI>();
-        }
-
-        if (text != null)
-        {
-            text.color = interactable ? normalColor : disabledColor;
-        }
+        text.color = interactable ? normalColor : disabledColor;
     }
 }

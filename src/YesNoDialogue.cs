@@ -14,9 +14,6 @@ public class YesNoDialogue : MonoBehaviour
     public Button yesButton;
     public Button noButton;
 
-    /// <summary>显示/隐藏的面板，为空时使用自身的 GameObject</summary>
-    public GameObject panel;
-
     private Action _onYes;
     private Action _onNo;
     private bool _isOpen;
@@ -25,15 +22,13 @@ public class YesNoDialogue : MonoBehaviour
     /// <summary>对话框显示中为 true</summary>
     public bool IsOpen => _isOpen;
 
-    private GameObject Panel => panel != null ? panel : gameObject;
-
     private void Awake()
     {
         Wire();
         // 场景开始时对话框是关闭的
         if (!_isOpen)
         {
-            Panel.SetActive(false);
+            gameObject.SetActive(false);
         }
     }
 
@@ -59,7 +54,6 @@ public class YesNoDialogue : MonoBehaviour
         // 先设置标志再激活，这样激活时的 Awake 不会把面板关掉
         _isOpen = true;
         gameObject.SetActive(true);
-        Panel.SetActive(true);
     }
 
     public void OnTapYes()
@@ -81,7 +75,7 @@ public class YesNoDialogue : MonoBehaviour
         _isOpen = false;
         _onYes = null;
         _onNo = null;
-        Panel.SetActive(false);
+        gameObject.SetActive(false);
         callback?.Invoke();
     }
 }

@@ -114,9 +114,8 @@ internal static class StoryScenes
             .State("Idle", 0).State("Smile", 1f, new[] { "Smile" }, null, "Idle"));
 
         var title = Ui("ChapterTitle", root.transform, 1200, 120, 0, 300, SaveLayer);
-        title.AddComponent<CanvasGroup>();
-        Add<FadeTextAction>(title, "multipleLanguageShow", chapter == 1 ? "fade_ch1" : "fade_ch2");
-        Text("Text", title.transform, "", 1200, 120);
+        Add<FadeTextAction>(title, "multipleLanguageShow", chapter == 1 ? "fade_ch1" : "fade_ch2",
+            "canvasGroup", title.AddComponent<CanvasGroup>(), "text", Text("Text", title.transform, "", 1200, 120));
         stage.TitleAnim = Animator(title, new RuntimeAnimatorController("ChapterTitle")
             .State("Idle", 0).State("Show", 0.1f, new[] { "Show" }, new[] { "Show" }, "Idle"));
 

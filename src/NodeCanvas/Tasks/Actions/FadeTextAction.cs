@@ -13,13 +13,9 @@ namespace NodeCanvas.Tasks.Actions
         [SerializeField]
         private string multipleLanguageShow;
 
-        /// <summary>为空时使用子物体上的 TextMeshProUGUI</summary>
         public TextMeshProUGUI text;
 
-        /// <summary>为空时使用本物体上的 CanvasGroup；没有时只显示文字不淡入</summary>
         public CanvasGroup canvasGroup;
-
-        public float fadeDuration = 1f;
 
         public string MultipleLanguageShow
         {
@@ -28,33 +24,16 @@ namespace NodeCanvas.Tasks.Actions
         }
 
         /// <summary>
-        /// Shows the key's text in the current language and fades it in from alpha 0.
+        /// Shows the key's text in the current language and fades it in from alpha 0 over one second.
         /// </summary>
         public void Show()
         {
-            if (text == null)
-            {
-                text = GetComponentInChildren<TextMeshProUGUI>();
-            }
+            text.text = LanguageLoader.GetText(multipleLanguageShow);
 
-            if (canvasGroup == null)
-            {
-                canvasGroup = GetComponent<CanvasGroup>();
-            }
-
-            if (text != null)
-            {
-                text.text = string.IsNullOrEmpty(multipleLanguageShow) ? "" : LanguageLoader.GetText(multipleLanguageShow);
-            }
-
-            if (canvasGroup != null)
-            {
-                // 跳过模式下淡入时间同样缩短
-                float duration = UIManager.Instance != null ? UIManager.Instance.ToSkippedTime(fadeDuration) : fadeDuration;
-                canvasGroup.DOKill();
-                canvasGroup.alpha = 0;
-                canvasGroup.DOFade(1, duration).SetEase(Ease.Linear);
-            }
+            // 跳过模式下淡入时间同样缩短
+            canvasGroup.DOKill();
+            canvasGroup.alpha = 0;
+            canvasGroup.DOFade(1, UIManager.Instance.ToSkippedTime(1f)).SetEase(Ease.Linear);
         }
     }
 }
