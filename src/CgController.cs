@@ -112,6 +112,7 @@ public class CgController : MonoBehaviour
     /// </summary>
     private void loadCg(int index)
     {
+        CheckCgCurrent();
         CgGroup[index].SetActive(true);
         CgCurrent = CgGroup[index];
     }
@@ -135,13 +136,13 @@ public class CgController : MonoBehaviour
         // 先将透明度设置为0
         cgImage.color = new Color(cgImage.color.r, cgImage.color.g, cgImage.color.b, 0);
 
+        CheckCgCurrent();
         // 激活CG
         CgGroup[index].SetActive(true);
 
         // 使用DOTween淡入，设置动画曲线
         cgImage.DOFade(1f, skippedDuration).SetEase(Ease.Linear);
 
-        // Unlike the fade-behind-black path, the previous CG is not hidden here.
         CgCurrent = CgGroup[index];
     }
 
@@ -179,20 +180,22 @@ public class CgController : MonoBehaviour
 
     private void FadeOutCurrentCg(float duration = 0.3f)
     {
+        GameObject cg = CgCurrent;
         if (CgCurrent != null)
         {
             // 获取CG的Image组件
             Image cgImage = CgCurrent.GetComponentInChildren<Image>();
             float skippedDuration = UIManager.Instance.ToSkippedTime(duration);
 
-            // The Image is left at alpha 0 after deactivation. loadCgWithFade sets alpha itself
-            // before fading in; loadCg does not touch it.
+            // The CG faded here is hidden, even if another was loaded meanwhile, and made opaque
+            // again for loadCg, which does not touch alpha.
             cgImage.DOFade(0f, skippedDuration)
                 .SetEase(Ease.Linear) // 线性曲线
                 .OnComplete(() =>
                 {
                     // 动画完成后禁用CG对象
-                    CgCurrent.SetActive(false);
+                    cg.SetActive(false);
+                    cgImage.color = new Color(cgImage.color.r, cgImage.color.g, cgImage.color.b, 1);
                 });
         }
     }
@@ -214,6 +217,7 @@ public class CgController : MonoBehaviour
                 {
                     // 动画完成后禁用CG对象
                     CgGroup[index].SetActive(false);
+                    cgImage.color = new Color(cgImage.color.r, cgImage.color.g, cgImage.color.b, 1);
                 });
         }
         else
