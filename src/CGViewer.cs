@@ -57,9 +57,9 @@ public class CGViewer : MonoBehaviour
         // over an opaque back.
         foreImage.color = new Color(255, 255, 255, 0);
         backImage.color = new Color(255, 255, 255, 255);
-        // Killing pending tweens stops a leftover Close fade and scale from overriding the new opening.
+        // Killing pending tweens stops a leftover fade, or Close's scale and its deactivation, from
+        // spoiling the new opening.
         foreImage.DOKill();
-        canvasGroup.DOKill();
         content.DOKill();
         foreImage.DOFade( 1, 0.5f);
         // Snaps to 1.1 instantly, then eases down to 1 for a zoom-in entrance.

@@ -310,4 +310,37 @@ public class RuleTests : GameTest
         Assert.Throws<ArgumentOutOfRangeException>(() => GameWindow.ChangeWindowMode((WindowModeType)7));
         Assert.Equal(0, Player.ErrorCount);
     }
+
+    // CG display and viewer
+    [Fact]
+    public void CgLoadsHideTheLastCgAndAFadeOutHidesItsOwnCgLeavingItOpaque()
+    {
+        const string X = "click Canvas/Extras/";
+        Play("click Canvas/Title/StartButton", "wait 3");
+        GameObject cg1 = Find("SaveParent/CgController/CG1"), cg2 = Find("SaveParent/CgController/CG2");
+        static float Alpha(GameObject cg) => cg.GetComponent<UnityEngine.UI.Image>().color.a;
+
+        Play(X + "Cg2NoFade", X + "CgIndex0FadeIn");                // loads without the black fade hide the CG before
+        Assert.False(cg2.activeSelf);
+        Play("wait 0.5", X + "Cg2NoFade", X + "CgIndex0NoFade", X + "CgEndNoFade");
+        Assert.Equal((false, false), (cg1.activeSelf, cg2.activeSelf));
+
+        Play(X + "CgIndex0NoFade", X + "CgEndFadeOut", "wait 0.2", X + "Cg2NoFade", "wait 0.4");
+        Assert.True(cg2.activeSelf);                                // the fade hid CG1, not the CG loaded meanwhile
+        Play(X + "CgIndex1FadeOut", "wait 0.5", X + "CgIndex0NoFade", X + "Cg2NoFade");
+        Assert.Equal((true, 1f, 1f), (cg2.activeSelf, Alpha(cg2), Alpha(cg1))); // faded-out CGs show opaque again
+        Assert.Equal(0, Player.ErrorCount);
+    }
+
+    [Fact]
+    public void CgViewerOpenedAgainWhileClosingStaysOpen()
+    {
+        const string Tile = "click Canvas/Gallery/Items/CgGalleryItem(Clone)#0", Viewer = "Canvas/Gallery/Viewer";
+        SystemSaveDataController.Instance.AddCg("cg_01a");
+        Restart();
+        Play("click Canvas/Title/GalleryButton", "wait 0.5", Tile, "wait 0.6", "click " + Viewer + "/Close", "wait 0.2", Tile, "wait 0.6");
+        var viewer = Find<CGViewer>(Viewer);
+        Assert.Equal((true, 1f), (viewer.gameObject.activeSelf, viewer.canvasGroup.alpha));
+        Assert.Equal(0, Player.ErrorCount);
+    }
 }
