@@ -364,13 +364,9 @@ public class GameAudioController : MonoBehaviour
 
     public void ContinueMusic()
     {
-        // The fade runs while the source is still paused, so playback resumes at volume 1. Play
-        // after Pause continues from the paused position.
-        TheAudio.DOFade(1, 1).OnComplete(() =>
-        {
-            TheAudio.volume = 1;
-            TheAudio.Play();
-        });
+        // Play after Pause continues from the paused position; the volume rises from the 0 PauseMusic left.
+        TheAudio.Play();
+        TheAudio.DOFade(1, 1);
     }
 
     private static void StopSource(float fadeOutTime, AudioSource source)

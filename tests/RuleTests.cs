@@ -310,4 +310,22 @@ public class RuleTests : GameTest
         Assert.Throws<ArgumentOutOfRangeException>(() => GameWindow.ChangeWindowMode((WindowModeType)7));
         Assert.Equal(0, Player.ErrorCount);
     }
+
+    // Music resume and character tint
+    [Fact]
+    public void ContinuedMusicPlaysAtOnceAndFadesInFromSilence()
+    {
+        var audio = GameAudioController.Instance;
+        audio.TheAudio.clip = AudioClip.Create("bgm", 44100 * 10, 1, 44100, false);
+        audio.TheAudio.Play();
+        audio.PauseMusic();
+        Player.Run(1.2f);
+        Assert.False(audio.TheAudio.isPlaying);
+        audio.ContinueMusic();
+        Player.Run(0.5f);
+        Assert.True(audio.TheAudio.isPlaying);
+        Assert.InRange(audio.TheAudio.volume, 0.2f, 0.9f); // rising over 1 s
+        Player.Run(0.7f);
+        Assert.Equal(1f, audio.TheAudio.volume);
+    }
 }
