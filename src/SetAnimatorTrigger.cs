@@ -122,10 +122,10 @@ public class SetAnimatorTrigger : ActionTask
 
     /// <summary>
     /// Stopping the graph kills the fade so it doesn't keep writing to a skeleton after the task is
-    /// gone.
+    /// gone; an action that ends on its own lets the fade finish.
     /// </summary>
-    protected override void OnStop()
+    protected override void OnStop(bool interrupted)
     {
-        colorTweener?.Kill();
+        if (interrupted) colorTweener?.Kill();
     }
 }

@@ -328,4 +328,13 @@ public class RuleTests : GameTest
         Player.Run(0.7f);
         Assert.Equal(1f, audio.TheAudio.volume);
     }
+
+    [Fact]
+    public void GreyedCharacterFadesToWhiteAfterATriggerThatDoesNotWait()
+    {
+        Play("click Canvas/Title/StartButton", "wait 2", "mouse 0", "wait 2.5", "key Space", "wait 2", "key Space", "wait 1");
+        Assert.Equal("Let's walk to school together.", Line); // after the Smile trigger on the grey friend
+        Assert.Equal(Color.white, Find<Spine.Unity.SkeletonMecanim>("SaveParent/Friend").Skeleton.GetColor());
+        Assert.Equal(0, Player.ErrorCount);
+    }
 }
