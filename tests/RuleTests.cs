@@ -494,4 +494,31 @@ public class RuleTests : GameTest
         Assert.Equal((true, 1f), (viewer.gameObject.activeSelf, viewer.canvasGroup.alpha));
         Assert.Equal(0, Player.ErrorCount);
     }
+
+    // Music resume and character tint
+    [Fact]
+    public void ContinuedMusicPlaysAtOnceAndFadesInFromSilence()
+    {
+        var audio = GameAudioController.Instance;
+        audio.TheAudio.clip = AudioClip.Create("bgm", 44100 * 10, 1, 44100, false);
+        audio.TheAudio.Play();
+        audio.PauseMusic();
+        Player.Run(1.2f);
+        Assert.False(audio.TheAudio.isPlaying);
+        audio.ContinueMusic();
+        Player.Run(0.5f);
+        Assert.True(audio.TheAudio.isPlaying);
+        Assert.InRange(audio.TheAudio.volume, 0.2f, 0.9f); // rising over 1 s
+        Player.Run(0.7f);
+        Assert.Equal(1f, audio.TheAudio.volume);
+    }
+
+    [Fact]
+    public void GreyedCharacterFadesToWhiteAfterATriggerThatDoesNotWait()
+    {
+        Play("click Canvas/Title/StartButton", "wait 2", "mouse 0", "wait 2.5", "key Space", "wait 2", "key Space", "wait 1");
+        Assert.Equal("Let's walk to school together.", Line); // after the Smile trigger on the grey friend
+        Assert.Equal(Color.white, Find<Spine.Unity.SkeletonMecanim>("SaveParent/Friend").Skeleton.GetColor());
+        Assert.Equal(0, Player.ErrorCount);
+    }
 }
