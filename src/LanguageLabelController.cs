@@ -24,9 +24,8 @@ public class LanguageLabelController : MonoBehaviour
 
         foreach (var label in labelButtons)
         {
-            // Depends on LanguageLoader.SelectedLanguage already being set; otherwise the enum
-            // default is matched.
-            if (label.choice == LanguageLoader.SelectedLanguage)
+            // The language in use is the system save's, read in its controller's Awake.
+            if (label.choice == SystemSaveDataController.Instance.LangCode)
             {
                 selectedLabel = label;
                 SelectedLabel(selectedLabel);
@@ -65,6 +64,7 @@ public class LanguageLabelController : MonoBehaviour
         LanguageLoader.SelectedLanguage = label.choice;
         Debug.Log("语言设置为: " + languageCode);
       
-        LanguageLoader.Instance.ChangeLanguage(languageCode);
+        SystemSaveDataController.Instance.LangCode = label.choice;
+        SystemSaveDataController.Instance.WriteSystemSaveData();
     }
 }

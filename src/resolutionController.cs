@@ -8,16 +8,14 @@ public class resolutionController : MonoBehaviour
 
     public Toggle windowedToggle;
 
-    private const string ScreenModeKey = "ScreenMode";
-
     /// <summary>
     /// Toggles are set before listeners are attached, so restoring the saved mode doesn't re-apply
     /// or re-save it.
     /// </summary>
     private void Start()
     {
-        // Anything other than "Windowed", including no saved key, means fullscreen.
-        if (PlayerPrefs.GetString(ScreenModeKey, "FullScreen") == "Windowed")
+        // The system save's mode, which the window follows at boot.
+        if (!SystemSaveDataController.Instance.IsFullscreen)
         {
             fullScreenToggle.isOn = false;
             windowedToggle.isOn = true;
@@ -73,8 +71,8 @@ public class resolutionController : MonoBehaviour
     
     private void SaveScreenMode(string mode)
     {
-        PlayerPrefs.SetString(ScreenModeKey, mode);
+        SystemSaveDataController.Instance.IsFullscreen = mode == "FullScreen";
         // Saved immediately so the choice persists even if the game exits abnormally.
-        PlayerPrefs.Save(); 
+        SystemSaveDataController.Instance.WriteSystemSaveData();
     }
 }

@@ -310,4 +310,43 @@ public class RuleTests : GameTest
         Assert.Throws<ArgumentOutOfRangeException>(() => GameWindow.ChangeWindowMode((WindowModeType)7));
         Assert.Equal(0, Player.ErrorCount);
     }
+
+    // Language and screen mode from the title; renamed actor
+    [Fact]
+    public void TitleLanguagePickIsSavedAndThePickerMarksTheSavedOne()
+    {
+        LanguageLoader.SelectedLanguage = LanguageChoice.zh;       // as in a new process: nothing has set it yet
+        Restart();
+        Assert.Equal("lang_en", Find<UnityEngine.UI.Image>("Canvas/Language/Current").sprite.name);
+        Play("click Canvas/Language/Current", "click Canvas/Language/Dropdown/ja", "wait 0.5", "click Canvas/Title/ConfigButton", "wait 0.5");
+        Assert.Equal(LanguageChoice.ja, LanguageLoader.SelectedLanguage);
+        Restart();
+        Assert.Equal((LanguageChoice.ja, "lang_ja"), (LanguageLoader.SelectedLanguage, Find<UnityEngine.UI.Image>("Canvas/Language/Current").sprite.name));
+        Assert.Equal(0, Player.ErrorCount);
+    }
+
+    [Fact]
+    public void TitleScreenModeAndSettingsWindowSizeKeepTheSavedMode()
+    {
+        Assert.Equal((true, false), (Find<UnityEngine.UI.Toggle>("Canvas/ScreenMode/Windowed").isOn, Screen.fullScreen));
+        Play("click Canvas/ScreenMode/FullScreen", "click Canvas/Title/ConfigButton", "wait 0.5");
+        Assert.True(Screen.fullScreen);
+        Restart();
+        Assert.Equal((true, true), (Find<UnityEngine.UI.Toggle>("Canvas/ScreenMode/FullScreen").isOn, Screen.fullScreen));
+
+        Play("click Canvas/Title/ConfigButton", "wait 0.5", "click Canvas/Config/WindowMode/720p", "click Canvas/Config/Back", "wait 0.5",
+            "click Canvas/Title/ConfigButton", "wait 0.5");
+        Assert.Equal((1280, 720, false), (Screen.width, Screen.height, Screen.fullScreen));
+        Assert.Equal(0, Player.ErrorCount);
+    }
+
+    [Fact]
+    public void RenamedActorKeepsItsNewNameInAnotherLanguage()
+    {
+        Play("click Canvas/Title/StartButton", "wait 3", "mouse 0", "wait 3", "mouse 0", "wait 3", "mouse 0", "wait 3");
+        Assert.Equal("Kobayashi", Speaker);
+        Play("key Escape", "wait 1", "click Canvas/Menu/Panel/Config", "wait 0.5", "click Canvas/Config/Language/中文", "wait 0.5");
+        Assert.Equal("小林", Find<DialogueActor>("SaveParent/Friend").name);
+        Assert.Equal(0, Player.ErrorCount);
+    }
 }

@@ -103,11 +103,11 @@ public class SceneJobTests : GameTest
         Assert.True(SystemSaveDataController.Instance.IsFullscreen);
         Play("click Canvas/Config/Back");
 
-        Play("click Canvas/ScreenMode/Windowed");
-        Assert.Equal((1280, 720, FullScreenMode.Windowed), (Screen.width, Screen.height, Screen.fullScreenMode));
+        Play("click Canvas/ScreenMode/FullScreen", "click Canvas/ScreenMode/Windowed");
+        Assert.Equal((1600, 900, FullScreenMode.Windowed), (Screen.width, Screen.height, Screen.fullScreenMode));
         Assert.False(Find<Toggle>("Canvas/ScreenMode/FullScreen").isOn);
         Restart();
-        Assert.Equal("Windowed", PlayerPrefs.GetString("ScreenMode"));
+        Assert.False(SystemSaveDataController.Instance.IsFullscreen);
         Assert.True(Find<Toggle>("Canvas/ScreenMode/Windowed").isOn);
         Assert.False(Find<Toggle>("Canvas/ScreenMode/FullScreen").isOn);
 

@@ -445,7 +445,8 @@ namespace GameProject
                 SystemSaveDataController.WindowModeType = WindowModeType.Window1080p;
             }
 
-            // Only the toggle's index is set here. This line does not change IsFullscreen.
+            // A window size leaves fullscreen, in the save as on the toggle.
+            SystemSaveDataController.IsFullscreen = false;
             fullscreenToggleGroup.CurrentIndex = 0;
             
             PlayToggleGroupFeedbacks(windowModeTypeToggleGroup);

@@ -1,6 +1,7 @@
 // Stand-in for NodeCanvas.DialogueTrees actors, statements and the subtitle/choice request infos sent to the dialogue UI.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using NodeCanvas.Framework;
 using UnityEngine;
@@ -21,11 +22,17 @@ namespace NodeCanvas.DialogueTrees
         /// <summary>String-table key of the display name (used by OnChangeLanguageTo).</summary>
         public string nameKey;
 
-        /// <summary>Display name (defaults to the GameObject's name).</summary>
+        /// <summary>Display name (defaults to the GameObject's name). nameKey follows it: kept while its text is the name,
+        /// else the current table's key for the name (none for a name not in the table).</summary>
         public new string name
         {
             get => string.IsNullOrEmpty(_name) ? gameObject.name : _name;
-            set => _name = value;
+            set
+            {
+                if (nameKey == null || !LanguageLoader.LocalizedTexts.TryGetValue(nameKey, out var text) || text != value)
+                    nameKey = LanguageLoader.LocalizedTexts.FirstOrDefault(e => e.Value == value).Key;
+                _name = value;
+            }
         }
 
         public Color dialogueColor => _dialogueColor;
