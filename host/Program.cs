@@ -7,7 +7,7 @@ using UnityEngine;
 public static class Program
 {
     const string Help = "commands: click PATH | drag PATH VALUE | hover PATH | key KEYCODE | mouse N | scroll DY | move X Y | "
-                        + "wait SECONDS | screen | quit   (PATH from a scene root; a segment NAME#N picks the N-th child so named, from 0)";
+                        + "resize W H | wait SECONDS | screen | quit   (PATH from a scene root; a segment NAME#N picks the N-th child so named, from 0)";
 
     public static int Main(string[] args)
     {
@@ -26,7 +26,6 @@ public static class Program
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) continue;
             Console.WriteLine("> " + line);
-            if (line == "quit") break;
             try
             {
                 Command(line);
@@ -58,7 +57,7 @@ public static class Program
             case "hover":
             {
                 var go = Resolve(rest);
-                if (go == null) return false;
+                if (go == null || Covered(go)) return false;
                 if (parts[0] == "click") Player.Click(go); else Player.Hover(go);
                 return true;
             }
@@ -66,7 +65,7 @@ public static class Program
             {
                 int cut = rest.LastIndexOf(' ');
                 var go = Resolve(rest.Substring(0, Math.Max(0, cut)));
-                if (go == null) return false;
+                if (go == null || Covered(go)) return false;
                 Player.Drag(go, float.Parse(rest.Substring(cut + 1), inv));
                 return true;
             }
@@ -85,6 +84,13 @@ public static class Program
                 Player.MovePointer(float.Parse(xy[0], inv), float.Parse(xy[1], inv));
                 return true;
             }
+            case "resize":
+            {
+                // As the OS does when the player drags the window's edge: the window takes the new size.
+                var wh = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                UnityEngine.Screen.SetResolution(int.Parse(wh[0], inv), int.Parse(wh[1], inv), UnityEngine.Screen.fullScreenMode);
+                return true;
+            }
             case "wait":
                 Player.Run(float.Parse(rest, inv));
                 return false;
@@ -92,13 +98,25 @@ public static class Program
                 Console.Write(Player.Screen());
                 Console.WriteLine(Status());
                 return false;
+            case "quit":
+                Application.Quit(); // as closing the window does; Exit's wantsToQuit handler may ask first
+                return true;
             default:
                 Console.WriteLine("[host] unknown command\n" + Help);
                 return false;
         }
     }
 
-    /// <summary>What the screen listing cannot show: the sounds playing and the window.</summary>
+    /// <summary>An open YesNo dialog's full-screen panel takes the pointer: what lies under it gets nothing.</summary>
+    static bool Covered(GameObject go)
+    {
+        var dialog = UnityEngine.Object.FindObjectOfType<YesNoDialogue>();
+        if (dialog == null || !dialog.IsOpen || go.transform.IsChildOf(dialog.transform)) return false;
+        Console.WriteLine("[host] the YesNo dialog covers " + go.name);
+        return true;
+    }
+
+    /// <summary>What the screen listing cannot show: the sounds playing, achievements, video and the window.</summary>
     static string Status()
     {
         var sounds = new System.Collections.Generic.List<string>();
@@ -108,12 +126,24 @@ public static class Program
                 sounds.Add($"{source.name}: {source.clip.name} vol {source.volume.ToString("0.##", CultureInfo.InvariantCulture)}{(source.loop ? " loop" : "")}");
             foreach (var clip in source.playingOneShots) sounds.Add($"{source.name}: {clip.name} (one shot)");
         }
+        // The game's Steam achievements are ch01..ch13 (the names Title.ClearAch clears).
+        var achieved = new System.Collections.Generic.List<string>();
+        for (int i = 1; i <= 13; i++)
+        {
+            var name = "ch" + i.ToString("00", CultureInfo.InvariantCulture);
+            if (Steamworks.SteamUserStats.GetAchievement(name, out bool done) && done) achieved.Add(name);
+        }
+        var video = "none";
+        foreach (var player in UnityEngine.Object.FindObjectsOfType<UnityEngine.Video.VideoPlayer>())
+            if (player.isPlaying) video = player.clip != null ? player.clip.name : player.url;
         var mixer = new System.Collections.Generic.List<string>();
         var setting = UnityEngine.Object.FindObjectOfType<AudioSetting>();
         foreach (var key in new[] { "MasterVolume", "MusicVolume", "SFXVolume", "VoiceVolume" })
             if (setting != null && setting.audioMixer != null && setting.audioMixer.GetFloat(key, out var db))
                 mixer.Add(key + " " + db.ToString("0.0", CultureInfo.InvariantCulture) + " dB");
         return "[audio] " + (sounds.Count == 0 ? "silence" : string.Join(" | ", sounds))
+               + "\n[achievements] " + (achieved.Count == 0 ? "none" : string.Join(", ", achieved))
+               + "\n[video] " + video
                + "\n[mixer] " + string.Join(", ", mixer)
                + $"\n[window] {UnityEngine.Screen.width}x{UnityEngine.Screen.height} {UnityEngine.Screen.fullScreenMode}";
     }

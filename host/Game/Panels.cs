@@ -159,7 +159,11 @@ internal static class Panels
 
     static YesNoDialogue YesNo(Transform canvas)
     {
-        var go = Ui("YesNo", canvas, 800, 400);
+        // A full-screen panel: while it is open the pointer reaches nothing under it (host/Program.cs: Covered).
+        var go = Ui("YesNo", canvas, 1920, 1080);
+        var backdrop = go.AddComponent<Image>();
+        backdrop.sprite = Assets.BlackSprite;
+        backdrop.color = new Color(0, 0, 0, 0.5f);
         var dialog = go.AddComponent<YesNoDialogue>();
         dialog.messageText = Text("Message", go.transform, "", 700, 200, 0, 60);
         dialog.yesButton = LocButton("Yes", go.transform, "是", "Yes", "はい", null, null, -150, -120);
