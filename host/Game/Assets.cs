@@ -19,7 +19,7 @@ internal static class Assets
     public static TMP_FontAsset[] Fonts;
     public static AudioMixer Mixer;
     public static AudioMixerGroup MusicGroup, SfxGroup, VoiceGroup;
-    public static AudioClip ButtonClip;
+    public static AudioClip ButtonClip, TitleMusic;
     public static AspectScaleConfigSo AspectScale;
     public static GameObject BacklogRow, GalleryTile, SpeechLine, ChoiceButton;
     public static readonly Color Pink = new Color(1f, 0.6f, 0.8f, 1f);
@@ -65,6 +65,7 @@ internal static class Assets
         SfxGroup = new AudioMixerGroup { name = "SFX" };
         VoiceGroup = new AudioMixerGroup { name = "Voice" };
         ButtonClip = AudioClip.Create("Button", 8820, 1, 44100, false);
+        TitleMusic = AudioClip.Create("bgm_title", 90 * 44100, 1, 44100, false);
 
         // Music, SFX and voices the story names (Resources/Audio and Resources/Voice).
         Clip("Audio/bgm_morning", 90);
@@ -101,6 +102,7 @@ internal static class Assets
         {
             root.AddComponent<RectTransform>().sizeDelta = new Vector2(1920, 1080);
             root.AddComponent<Canvas>();
+            root.AddComponent<DontDestroyTag>(); // the fade goes on over the scene it loads; BlackJump destroys this root
             var black = Image("Black", root.transform, BlackSprite, 1920, 1080);
             black.color = new Color(0, 0, 0, 0);
             Add<BlackJump>(black.gameObject, "duration", 1f);

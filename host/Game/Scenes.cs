@@ -33,6 +33,7 @@
 //   Canvas/YesNo/Yes | No
 // ClearScene: Canvas/Clear (plays the day's animation, then loads the next scene)
 using DefaultNamespace;
+using GameProject;
 using LoveStoryProject;
 using NodeCanvas.Framework;
 using ScreenLayout;
@@ -103,6 +104,14 @@ public static class GameHost
         Managers();
         Panels.Camera();
         Go("AudioLoader").AddComponent<LoadAllAudio>();
+        var music = Go("TitleMusic").AddComponent<AudioSource>();
+        music.clip = Assets.TitleMusic;
+        music.loop = true;
+        music.outputAudioMixerGroup = Assets.MusicGroup;
+        music.gameObject.AddComponent<StartFadeAudio>();
+        music.Play(); // Play On Awake
+        Go("GameEvents").AddComponent<GameEventListener>(); // plays ButtonClickSe for the settings' toggles
+        Go("Persistent").AddComponent<InstanceTag>();       // each StartScene holds one; only the first is kept
         var canvas = Panels.Canvas();
 
         var title = Ui("Title", canvas, 1920, 1080).AddComponent<Title>();

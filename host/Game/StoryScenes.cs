@@ -244,5 +244,9 @@ internal static class StoryScenes
         var bubble = Row("Bubble");
         On(bubble.onClick, bubble.gameObject.AddComponent<DestroyIfGetMessage>(), "GetMessageDestroy");
         Image("Portrait", t, Assets.PortraitSprite, 10, 10, -200, -200).gameObject.AddComponent<ResizableSprite>();
+        var loader = Add<SceneLoader>(go, "SceneName", "StartScene");
+        Wire("Restart", loader, "RestartThisScene");
+        Wire("LoadTitle", loader, "OnClick");
+        Wire("Quit", go.AddComponent<QuitGame>(), "QuitGame2");
     }
 }
