@@ -106,6 +106,10 @@ internal static class Story
         g.Do(new UnlockAchTask { achName = "ch02" });
         g.Do(new StopAudioTask { isMusic = true, fadeOutTime = 1f });
         g.Say("Heroine", "ch2_line4");
+        g.Say("Friend", "ch2_long");                              // longer than the window: shown a page at a time
+        g.Choice("Heroine", "ch2_wait_a", "ch2_wait_b",            // unanswered for 5 s, the first is picked
+            () => g.Say("Heroine", "ch2_wait_branch_a"), () => g.Say("Heroine", "ch2_wait_branch_b"), availableTime: 5f);
+        g.Choice("Heroine", "ch2_say_a", "ch2_say_b", () => { }, () => { }, saySelection: true); // the pick is said
         g.Do(Trigger(s.EndingAnim, "ToTitle"));                  // BlackJumpAndSceneLoader -> StartScene
     }
 
@@ -140,10 +144,13 @@ internal static class Story
         }
 
         /// <summary>A two-way choice: connection i of the choice node leads into branch i.</summary>
-        public void Choice(string actor, string keyA, string keyB, Action branchA, Action branchB)
+        public void Choice(string actor, string keyA, string keyB, Action branchA, Action branchB, float availableTime = 0,
+            bool saySelection = false)
         {
             var choice = Next<MultipleChoiceNode>();
             choice.actorName = actor;
+            choice.availableTime = availableTime;
+            choice.saySelection = saySelection;
             Inspector.Set(choice, "availableChoices", new List<MultipleChoiceNode.Choice> { Option(keyA), Option(keyB) });
             var joined = new List<DTNode>();
             foreach (var branch in new[] { branchA, branchB })
