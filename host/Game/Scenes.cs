@@ -11,16 +11,19 @@
 //   Canvas/ScreenMode/FullScreen | Windowed      resolutionController toggles
 //   Canvas/Gallery/Items/CgGalleryItem(Clone)#N tiles; Canvas/Gallery/Back
 //   Canvas/Gallery/Viewer/Next | Prev | Close
+//   TitleMusic (AudioSource + StartFadeAudio), GameEvents (GameEventListener: ButtonClickSe), Persistent (InstanceTag)
 // GameScene, GameScene2 (advance lines with `mouse 0`, `key Space`, `key Return` or `scroll -1`)
 //   Canvas/Dialogue/Window/Name, Canvas/Dialogue/Window/Text   the current line
 //   Canvas/Dialogue/Options/ChoiceButton(Clone)#N               choices
+//     (GameScene2 ends with a line of two pages, a choice that picks its first option after 5 s, one that says its pick)
 //   Canvas/MainGameUI/Auto | Skip (toggles), ReplayVoice, Close (hide window), Backlog, Menu
 //   Canvas/Menu/Panel/Save | Load | Config | Title | Exit | Back  (Escape toggles the menu)
 //   Canvas/Extras/Chapter2 (SaveBlackBoard) | Day | Dusk | Night | Rain | ResetDay (DaytimeSet) | Cg1 | Cg2 | Cg2NoFade |
 //     CgIndex1 | CgIndex0NoFade | CgIndex0FadeIn | CgEnd | CgEndNoFade | CgEndFadeOut | CgIndex1FadeOut (CgController) |
 //     Screenshot (GameProject.Screenshot) | Shake (FixedAspectRatio) | Stay (ButtonTriggerStay.AddTime 3) |
 //     NextStage (ButtonTriggerChangeStage) | ToggleGirl (FirstAnim -> Extras/Girl) | Bubble (DestroyIfGetMessage) |
-//     Portrait (ResizableSprite)
+//     Portrait (ResizableSprite) | Restart (SceneLoader.RestartThisScene) | LoadTitle (SceneLoader.OnClick: StartScene) |
+//     Quit (QuitGame.QuitGame2)
 //   Saved stage (layer 6 under the root tagged SaveParent): SaveParent/Background, Heroine (bones Head, Skirt, LegL,
 //     LegR, UpperArm/LowerArm), Friend, ChapterTitle (FadeTextAction), CgController/CG1 | CG2; DialogueChapter;
 //     SceneBlackJump (GameScene) / Ending (GameScene2); VideoPlayer; GameEvents
@@ -30,7 +33,9 @@
 //   Canvas/Config/MessageSpeed | AutoSpeed | MasterVolume | BgmVolume | SeVolume | VoiceVolume (drag PATH VALUE)
 //   Canvas/Config/Language/中文 | English, WindowMode/720p | 900p | 1080p, Fullscreen/Off | On,
 //   Canvas/Config/VoiceStop/NextVoice | Click, SkipUnread/Off | On, Canvas/Config/Defaults | Back
-//   Canvas/YesNo/Yes | No
+//   Canvas/YesNo/Yes | No       (full-screen: while open, pointer commands outside it go nowhere)
+// Every scene load by BlackJumpAndSceneLoader / SceneBlackJump: BlackCanvas(Clone)/Black, kept (DontDestroyTag) while it
+//   fades out over the new scene
 // ClearScene: Canvas/Clear (plays the day's animation, then loads the next scene)
 using DefaultNamespace;
 using GameProject;
