@@ -117,7 +117,7 @@ public static class Program
     }
 
     /// <summary>What the screen listing cannot show: the sounds playing, achievements, video and the window.</summary>
-    static string Status()
+    public static string Status()
     {
         var sounds = new System.Collections.Generic.List<string>();
         foreach (var source in UnityEngine.Object.FindObjectsOfType<AudioSource>())

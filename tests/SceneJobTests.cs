@@ -47,6 +47,9 @@ public class SceneJobTests : GameTest
         Assert.Equal("StartScene", Active);
         Player.Run(1f);
         Assert.Equal("GameScene", Active);
+        Assert.True(black && black.color.a > 0f && black.color.a < 1f); // fading out over the new scene
+        Player.Run(1f);
+        Assert.Null(Player.Find("BlackCanvas(Clone)"));
 
         Advance(() => Active == "ClearScene");
         Player.Step();
@@ -56,6 +59,12 @@ public class SceneJobTests : GameTest
         Advance(() => Active == "StartScene");
         Player.Run(1f);
         Assert.Contains("StartButton", Player.Screen());
+        StartGame();
+        Play("mouse 0", "wait 1", "click Canvas/Extras/Restart", "wait 2");
+        Assert.Equal("Good morning! Another sunny day.", Line);
+        Play("click Canvas/Extras/LoadTitle", "wait 1");
+        Assert.Equal("StartScene", Active);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<InstanceTag>());
         Assert.Equal(0, Player.ErrorCount);
     }
 
@@ -72,6 +81,15 @@ public class SceneJobTests : GameTest
         Play("click Canvas/Title/ExitButton", "click Canvas/YesNo/Yes");
         Assert.True(Player.HasQuit);
         Assert.Equal(0, Player.ErrorCount);
+
+        Restart();
+        Play("quit", "click Canvas/Title/StartButton", "wait 2"); // closing the window asks too; the dialog covers the title
+        Assert.Equal("StartScene", Active);
+        Play("click Canvas/YesNo/No", "click Canvas/Title/StartButton", "wait 2", "click Canvas/Extras/Quit");
+        Assert.False(Player.HasQuit);
+        Play("click Canvas/YesNo/Yes");
+        Assert.True(Player.HasQuit);
+        Assert.Equal(0, Player.ErrorCount);
     }
 
     // J17: the story's UnlockAchTask sets ch01; the title's ClearAchButton clears it.
@@ -80,12 +98,15 @@ public class SceneJobTests : GameTest
     {
         StartGame();
         Assert.False(Achieved("ch01"));
+        Advance(() => Program.Status().Contains("[video] op_movie"));
         Advance(() => Achieved("ch01"));
+        Assert.Contains("[achievements] ch01\n", Program.Status());
         Play("key Escape", "wait 1", "click Canvas/Menu/Panel/Title", "click Canvas/YesNo/Yes", "wait 2");
         Assert.Equal("StartScene", Active);
         Assert.True(Achieved("ch01"));
         Play("click Canvas/Title/ClearAchButton");
         Assert.False(Achieved("ch01"));
+        Assert.Contains("[achievements] none", Program.Status());
         Assert.Equal(0, Player.ErrorCount);
     }
 
@@ -126,6 +147,10 @@ public class SceneJobTests : GameTest
         Player.Step();
         Assert.Equal(0.75f, Find("Canvas/Title").transform.localScale.x, 3);
         Assert.Equal(380f, Find<RectTransform>("Canvas/Title/Logo").anchoredPosition.y);
+        Play("click Canvas/ScreenMode/FullScreen", "click Canvas/ScreenMode/Windowed", "resize 1728 1080"); // dragged to 16:10
+        Assert.Equal(340f, Find<RectTransform>("Canvas/Title/Logo").anchoredPosition.y);
+        Play("wait 0.5");                                                // FixedAspectRatio makes it 16:9 again
+        Assert.Equal((1920, 1080), (Screen.width, Screen.height));
         Assert.Equal(0, Player.ErrorCount);
     }
 

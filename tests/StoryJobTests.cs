@@ -73,12 +73,25 @@ public class StoryJobTests : GameTest
         Assert.Equal("And so the story pauses here.", Line);
         Assert.True(GlobalBlackboard.Find("GlobalSave").GetVariableValue<bool>("hasClear"));
         Assert.True(SystemSaveDataController.Instance.IsClear);
+        Play("key Space", "wait 1", "key Space");          // a line longer than the window: its first page
+        Assert.StartsWith("By the way", Line);
+        Play("key Space", "wait 1", "key Space");          // then its second
+        Assert.StartsWith("the smell of fresh bread.", Line);
+        Play("key Space", "wait 6");                       // a choice left for 5 s takes the first option
+        Assert.Equal("The sky turns orange, then deep blue.", Line);
+        Play("key Space", "wait 1", "click Canvas/Dialogue/Options/ChoiceButton(Clone)#1", "wait 1");
+        Assert.Equal(("Yuki", "Goodnight!"), (Speaker, Line)); // saySelection: the pick is said
         Assert.Equal(0, Player.ErrorCount);
     }
 
     [Fact]
     public void AudioPlaysFadesReplaysPausesAndStops()
     {
+        var title = Find<AudioSource>("TitleMusic");                // fading in over 3 s
+        Assert.True(title.isPlaying);
+        Assert.InRange(title.volume, 0.05f, 0.9f);
+        Play("click Canvas/Title/ConfigButton", "wait 0.5", "click Canvas/Config/SkipUnread/On", "click Canvas/Config/Back");
+        Assert.Contains(Find<AudioSource>("ButtonAudioClick").playingOneShots, c => c.name == "Button"); // ButtonClickSe
         Play("click Canvas/Title/StartButton");
         for (int i = 0; i < 300 && !Audio.TheAudio.isPlaying; i++) Player.Step();
         Assert.Equal("bgm_morning", Audio.TheAudio.clip.name);
