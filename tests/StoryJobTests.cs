@@ -75,6 +75,14 @@ public class StoryJobTests : GameTest
         Assert.Equal("And so the story pauses here.", Line);
         Assert.True(GlobalBlackboard.Find("GlobalSave").GetVariableValue<bool>("hasClear"));
         Assert.True(SystemSaveDataController.Instance.IsClear);
+        Play("key Space", "wait 1", "key Space");          // a line longer than the window: its first page
+        Assert.StartsWith("By the way", Line);
+        Play("key Space", "wait 1", "key Space");          // then its second
+        Assert.StartsWith("the smell of fresh bread.", Line);
+        Play("key Space", "wait 6");                       // a choice left for 5 s takes the first option
+        Assert.Equal("The sky turns orange, then deep blue.", Line);
+        Play("key Space", "wait 1", "click Canvas/Dialogue/Options/ChoiceButton(Clone)#1", "wait 1");
+        Assert.Equal(("Yuki", "Goodnight!"), (Speaker, Line)); // saySelection: the pick is said
         Assert.Equal(0, Player.ErrorCount);
     }
 
@@ -82,6 +90,11 @@ public class StoryJobTests : GameTest
     [Fact]
     public void AudioPlaysFadesReplaysPausesAndStops()
     {
+        var title = Find<AudioSource>("TitleMusic");                // fading in over 3 s
+        Assert.True(title.isPlaying);
+        Assert.InRange(title.volume, 0.05f, 0.9f);
+        Play("click Canvas/Title/ConfigButton", "wait 0.5", "click Canvas/Config/SkipUnread/On", "click Canvas/Config/Back");
+        Assert.Contains(Find<AudioSource>("ButtonAudioClick").playingOneShots, c => c.name == "Button"); // ButtonClickSe
         NewGame();
         Assert.True(Audio.TheAudio.isPlaying);
         Assert.Equal(("bgm_morning", 1f), (Audio.TheAudio.clip.name, Audio.TheAudio.volume)); // faded in
