@@ -16,6 +16,7 @@ public class FixedAspectRatio : MonoBehaviour
     public float strength = 0.01f; // 震动强度
     public int shakeCount = 5;     // 震动次数
     private Vector3 originalPos;   // 相机原始位置
+    private Sequence shakeSeq;
 
 
     private float targetAspect = 16f / 9f;
@@ -25,14 +26,15 @@ public class FixedAspectRatio : MonoBehaviour
     /// <summary>
     /// Each of shakeCount steps moves out by strength in a random direction and then back. For
     /// example, duration 1 with 5 shakes gives 0.1 s out and 0.1 s back. A shakeCount of 0 adds no
-    /// steps.
+    /// steps. A shake still running is completed first, so the camera is back at rest.
     /// </summary>
     public void DoShakeCamera()
     {
+        shakeSeq?.Kill(true);
         originalPos = transform.position;
         float stepDuration = duration / shakeCount;
 
-        Sequence shakeSeq = DOTween.Sequence();
+        shakeSeq = DOTween.Sequence();
 
         for (int i = 0; i < shakeCount; i++)
         {

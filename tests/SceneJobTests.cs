@@ -213,6 +213,13 @@ public class SceneJobTests : GameTest
         Play("click Canvas/Extras/Bubble");
         Assert.Null(Player.Find("Canvas/Extras/Bubble"));
         Assert.Equal(new Vector2(256, 128), Find<RectTransform>("Canvas/Extras/Portrait").sizeDelta);
+
+        var camera = Find("Main Camera").transform;
+        var rest = camera.position;
+        Play("click Canvas/Extras/Shake", "wait 0.05", "click Canvas/Extras/Shake", "wait 0.5");  // again mid-shake
+        Assert.NotEqual(rest, camera.position);
+        Play("wait 1");
+        Assert.Equal(rest, camera.position);
         Assert.Equal(0, Player.ErrorCount);
     }
 }

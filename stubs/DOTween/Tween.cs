@@ -30,9 +30,15 @@ namespace DG.Tweening
         internal TweenCallback onComplete;
         internal bool finished; // completed or killed
 
-        /// <summary>Stops the tween where it is; OnComplete is not called.</summary>
-        public void Kill()
+        /// <summary>Stops the tween where it is, OnComplete not called; with complete, a running tween first jumps
+        /// to its end and calls OnComplete.</summary>
+        public void Kill(bool complete = false)
         {
+            if (complete && !finished)
+            {
+                Goto(duration);
+                Complete();
+            }
             finished = true;
         }
 
