@@ -92,9 +92,13 @@ public class SetAnimatorTrigger : ActionTask
 
     private IEnumerator WaitForAnimationToEnd(Animator animator, AnimatorStateInfo previousState)
     {
-        // First wait until the layer leaves the previous state, then until the new state reaches
-        // normalizedTime 1; a looping state stops this at the end of its first pass.
-        while (animator.GetCurrentAnimatorStateInfo(layer).fullPathHash == previousState.fullPathHash)
+        // The Animator takes the trigger at its next update. Then wait while a transition leaves the
+        // previous state; once none runs (the state changed or restarted, or nothing took the
+        // trigger), wait until the current state reaches normalizedTime 1; a looping state stops
+        // this at the end of its first pass.
+        yield return null;
+        while (animator.GetCurrentAnimatorStateInfo(layer).fullPathHash == previousState.fullPathHash &&
+               animator.IsInTransition(layer))
         {
             yield return null;
         }

@@ -262,6 +262,7 @@ public class SystemSaveDataController : MonoBehaviour
             //window预设值
             saveData.windowModeType = value;
             GameWindow.ChangeWindowMode(value);
+            hasChange = true;
         }
     }
 

@@ -54,6 +54,8 @@ public class WarningAnim : MonoBehaviour
     
     private IEnumerator WaitForAnimationThenShow()
     {
+        // The Animator takes the Start trigger at its next update, so the state is read after it.
+        yield return null;
         // This is the time left in the current state's first pass. For example, a 2 s clip at
         // normalizedTime 0.25 waits 1.5 s.
         AnimatorStateInfo stateInfo = animator.GetCurrentAnimatorStateInfo(0);

@@ -9,6 +9,7 @@ using LoveStoryProject;
 using MoreMountains.Tools;
 using NodeCanvas.DialogueTrees;
 using NodeCanvas.Framework;
+using NodeCanvas.Tasks.Actions;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -256,6 +257,21 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void SkipShortensEachRunOfADelayFromItsSetTime()
+    {
+        UIManager.Instance.sharedVariable.IsSkip = true;            // 1 s at the skip speed of 20: 0.05 s
+        var ctrl = Chain(new DelayAction { delayTime = 1f });
+        for (int run = 0; run < 2; run++)
+        {
+            ctrl.StartDialogue();
+            Player.Run(0.03f);
+            Assert.True(ctrl.isRunning);
+            Player.Run(0.05f);
+            Assert.False(ctrl.isRunning);
+        }
+    }
+
+    [Fact]
     public void MultipleChoiceWithEveryChoiceFilteredStopsTheTree()
     {
         var never = new RuleNever();
@@ -370,6 +386,30 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void VideoWithoutAPlayerOrAClipEndsOnceAndStopsWhenItsActionIsInterrupted()
+    {
+        var title = Chain(new PlayVideoAction { fileName = "op_movie" });   // the title has no video player
+        title.StartDialogue();
+        Player.Frames(2);
+        Assert.False(title.isRunning);
+
+        Play("click Canvas/Title/StartButton", "wait 2");
+        int ends = 0;
+        SimpleVideoPlayer.Instance.Play("Video/no_such_movie", false, error => ends++);
+        Play("wait 0.5");
+        Assert.Equal(1, ends);
+        Assert.Null(Find("VideoPlayer").GetComponent<VideoPlayer>());
+
+        var ctrl = Chain(new PlayVideoAction { fileName = "op_movie" });
+        ctrl.StartDialogue();
+        Play("wait 0.5");
+        ctrl.StopDialogue();
+        Play("wait 0.1");
+        Assert.False(Find<VideoPlayer>("VideoPlayer")?.isPlaying == true);
+        Assert.Equal(2, Player.ErrorCount);                         // no player, no clip: one error each
+    }
+
+    [Fact]
     public void CursorShrinksBackAndLegsAndArmsFollowThePointerByTheirShare()
     {
         Play("hover Canvas/Title/StartButton");
@@ -440,7 +480,7 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void WindowModesSetTheirResolutionAndUndefinedThrows()
+    public void WindowModesSetTheirResolutionAreWrittenAndUndefinedThrows()
     {
         var sys = SystemSaveDataController.Instance;
         foreach (var (mode, w, h, full) in new[]
@@ -459,6 +499,12 @@ public class RuleTests : GameTest
         Assert.Equal((1280, 720, false), (Screen.width, Screen.height, Screen.fullScreen));
 
         Assert.Throws<ArgumentOutOfRangeException>(() => GameWindow.ChangeWindowMode((WindowModeType)7));
+
+        sys.WriteSystemSaveData();
+        sys.WindowModeType = WindowModeType.Window900p;                // only the window mode changes before the next write
+        sys.WriteSystemSaveData();
+        Restart();
+        Assert.Equal(WindowModeType.Window900p, SystemSaveDataController.Instance.WindowModeType);
         Assert.Equal(0, Player.ErrorCount);
     }
 
@@ -519,6 +565,25 @@ public class RuleTests : GameTest
         Play("click Canvas/Title/StartButton", "wait 2", "mouse 0", "wait 2.5", "key Space", "wait 2", "key Space", "wait 1");
         Assert.Equal("Let's walk to school together.", Line); // after the Smile trigger on the grey friend
         Assert.Equal(Color.white, Find<Spine.Unity.SkeletonMecanim>("SaveParent/Friend").Skeleton.GetColor());
+        Assert.Equal(0, Player.ErrorCount);
+    }
+
+    [Fact]
+    public void AWaitedTriggerEndsAfterTheStateItRestartsOrAtOnceWhenNothingTakesIt()
+    {
+        var animator = new GameObject("Dancer").AddComponent<Animator>();
+        animator.runtimeAnimatorController = new RuntimeAnimatorController("Dance").State("Idle", 0).State("Spin", 1f, new[] { "Spin" });
+        animator.SetTrigger("Spin");
+        Player.Run(2f);
+        foreach (var (trigger, busy) in new[] { ("Spin", true), ("Jump", false) })
+        {
+            var ctrl = Chain(new SetAnimatorTrigger { targetAnimator = animator, triggerName = trigger, NeedWaitingFor = true });
+            ctrl.StartDialogue();
+            Player.Run(0.5f);
+            Assert.Equal(busy, ctrl.isRunning);
+            Player.Run(0.6f);
+            Assert.False(ctrl.isRunning);
+        }
         Assert.Equal(0, Player.ErrorCount);
     }
 

@@ -31,6 +31,7 @@ namespace LoveStoryProject
             else
             {
                 Debug.LogError("SimpleVideoPlayer.Instance is null");
+                EndAction(false);
             }
         }
 
@@ -53,6 +54,10 @@ namespace LoveStoryProject
         protected override void OnStop(bool interrupted)
         {
             base.OnStop(interrupted);
+            if (interrupted && SimpleVideoPlayer.Instance != null)
+            {
+                SimpleVideoPlayer.Instance.StopVideo();
+            }
         }
     }
 }

@@ -112,8 +112,9 @@ namespace LoveStoryProject
             var videoClip = Resources.Load(videoFile) as VideoClip;
             if (videoClip == null)
             {
-                // A missing clip is reported through the finish callback with true.
+                // A missing clip is reported through the finish callback with true, and nothing plays.
                 VideoPlayerOnErrorReceived(VideoPlayer, "Cannot find video clip " + videoFile);
+                return;
             }
             VideoPlayer.clip = videoClip;
             
