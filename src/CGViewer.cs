@@ -61,6 +61,7 @@ public class CGViewer : MonoBehaviour
         // spoiling the new opening.
         foreImage.DOKill();
         content.DOKill();
+        canvasGroup.DOKill();
         foreImage.DOFade( 1, 0.5f);
         // Snaps to 1.1 instantly, then eases down to 1 for a zoom-in entrance.
         content.DOScale(1.1f, 0);

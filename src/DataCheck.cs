@@ -37,6 +37,7 @@ public class DataCheck : MonoBehaviour
     private Action<DataCheck> _onTapDelete;
 
     private bool _isSave;
+    private Texture2D _texture;
     public void Init(int Index,string fileName2,Action<DataCheck> onClick,Action<DataCheck> onTapDelete,bool isSave)
     {
         _isSave = isSave;
@@ -77,7 +78,9 @@ public class DataCheck : MonoBehaviour
             // The thumbnail sits next to the save as path plus ".png"; if missing, the slot shows
             // no texture.
             string filePath = path + ".png";
-            Texture2D  _texture = LoadScreenshot(filePath);
+            // The thumbnail loaded for the save shown before is released.
+            if (_texture != null) Destroy(_texture);
+            _texture = LoadScreenshot(filePath);
             thumbnail.texture = _texture;
             button.interactable = true;
 

@@ -34,6 +34,7 @@ namespace DefaultNamespace
             yield return new WaitForEndOfFrame();
             var source = CaptureScreen();
             var medium= ResizeTextureGpu(source, width, height);
+            Destroy(source);
             OnScreenshotCaptured?.Invoke(medium);
         }
         
@@ -80,9 +81,9 @@ namespace DefaultNamespace
         /// </summary>
         public static Texture2D CaptureScreen(TextureFormat format, Rect rect)
         {
-            // 获取屏幕当前的宽高
-            int screenWidth = Screen.width;
-            int screenHeight = Screen.height;
+            // 获取截取区域的宽高
+            int screenWidth = (int)rect.width;
+            int screenHeight = (int)rect.height;
 
             // 当前屏幕比例
             float currentRatio = (float)screenWidth / screenHeight;
@@ -134,7 +135,7 @@ namespace DefaultNamespace
             try
             {
                 //截取的区域
-                screenShot.ReadPixels(new Rect(offsetX, offsetY, cropWidth, cropHeight), 0, 0);
+                screenShot.ReadPixels(new Rect(rect.x + offsetX, rect.y + offsetY, cropWidth, cropHeight), 0, 0);
                 screenShot.Apply(); // 应用修改
             }
             catch

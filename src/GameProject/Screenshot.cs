@@ -26,6 +26,8 @@ namespace GameProject
             byte[] png = newTex.EncodeToPNG();
             // The same file is overwritten on every capture.
             File.WriteAllBytes(Application.dataPath + "/CameraScreenshot.png", png);
+            Destroy(tex);
+            Destroy(newTex);
         }
 
         private Texture2D ScaleTexture(Texture2D source, int targetWidth, int targetHeight)
