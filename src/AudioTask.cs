@@ -87,13 +87,13 @@ public class StopAudioTask : ActionTask
             EndAction(false); 
             return;
         }
-        // This overwrites the serialized field, so each run scales the already-scaled value again.
-        fadeOutTime = UIManager.Instance.ToSkippedTime(fadeOutTime);
+        // The serialized fadeOutTime stays as set; each run scales it afresh.
+        float skippedFadeOutTime = UIManager.Instance.ToSkippedTime(fadeOutTime);
         // An empty StopName stops by category (music or SFX); a set name stops just that clip.
         if(string.IsNullOrEmpty(StopName))
-            GameAudioController.Instance.StopAudioOrMusic(isMusic,fadeOutTime);
+            GameAudioController.Instance.StopAudioOrMusic(isMusic,skippedFadeOutTime);
         else
-            GameAudioController.Instance.StopAudioWithName(StopName,fadeOutTime);
+            GameAudioController.Instance.StopAudioWithName(StopName,skippedFadeOutTime);
         EndAction();
     }
 }

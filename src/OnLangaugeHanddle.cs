@@ -25,11 +25,11 @@ public class OnLangaugeHanddle : MonoBehaviour
 
     private void Start()
     {
-        // The serialized _text and _textPro are replaced here by whatever is on this same object,
-        // possibly null.
+        // The serialized _text and _textPro are kept when set; else whatever is on this same object
+        // is used, possibly null.
         _image = GetComponent<Image>();
-        _text = GetComponent<Text>();
-        _textPro = GetComponent<TextMeshProUGUI>();
+        if (_text == null) _text = GetComponent<Text>();
+        if (_textPro == null) _textPro = GetComponent<TextMeshProUGUI>();
         OnChangeLangaugeHanddle();
     }
 
@@ -91,7 +91,7 @@ public class OnLangaugeHanddle : MonoBehaviour
         }
 
         // A font entry can set up a TextMeshProUGUI on this object even when none was found in
-        // Start.
+        // Start; with none at all the font is skipped.
         if (textProFontList != null)
         {
             foreach (var fontElement in textProFontList)
@@ -103,6 +103,7 @@ public class OnLangaugeHanddle : MonoBehaviour
                         _textPro = GetComponent<TextMeshProUGUI>();
                     }
 
+                    if (_textPro == null) break;
                     _textPro.font = fontElement.fontAsset;
 
                     // Each entry sets Bold or Normal outright, so other styles are cleared.

@@ -75,7 +75,7 @@ public static class ResourcesController
         {
             var prefab = await loadTask;
             
-            prefabCache[resourcePath] = prefab;
+            if (prefab != null) prefabCache[resourcePath] = prefab;
             return prefab;
         }
         finally

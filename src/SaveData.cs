@@ -425,11 +425,11 @@ public class SaveDataController : MonoBehaviour
         }
 
         //加载更改当前节点
-        if (!string.IsNullOrEmpty(loadedSaveData.currentNodeName))
+        if (dialogueController != null && !string.IsNullOrEmpty(loadedSaveData.currentNodeName))
         {
             dialogueController.JumpToNode(loadedSaveData.currentNodeName, loadedSaveData.dialogueIsRunning);
         }
-        else if (!dialogueController.isRunning)
+        else if (dialogueController != null && !dialogueController.isRunning)
         {
             // This is in case the Tree or any of it's nodes ended
             dialogueController.StartDialogue();

@@ -52,6 +52,7 @@ public class SetCursor : MonoBehaviour
         // 隐藏真实鼠标
         Cursor.visible = false;
 
+        cursorRect.position = Input.mousePosition;
         lastMousePosition = Input.mousePosition;
     }
 

@@ -63,7 +63,7 @@ namespace NodeCanvas.DialogueTrees
 
             // The returned status is ignored here; the node finishes only through
             // OnStatementFinish.
-            ExecuteSay(bb, new Statement(localizedText));
+            ExecuteSay(bb, new Statement(localizedText, statement.audio));
         }
 
         private Status ExecuteSay(IBlackboard bb, Statement finalStatement)

@@ -20,9 +20,8 @@ namespace NodeCanvas.Tasks.Actions
         protected override void OnUpdate()
         {
             base.OnUpdate();
-            // GetMouseButton reads the held state, so a held button ends each new run on its first
-            // update. Space needs a fresh press.
-            if (Input.GetMouseButton(0) || Input.GetKeyDown(KeyCode.Space))
+            // A fresh left click or Space press is needed; a button still held from before is not one.
+            if (Input.GetMouseButtonDown(0) || Input.GetKeyDown(KeyCode.Space))
             {
                 IsClicked = true;
             }
